@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace EndFlowDocumentAPEXT.Views
+{
+    public partial class HFContentView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML layout and bindings for this view.
+        /// </summary>
+        public HFContentView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

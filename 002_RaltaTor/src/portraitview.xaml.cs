@@ -1,0 +1,26 @@
+/*
+ * Code-behind for the portrait user control; its constructor only loads the XAML layout, which
+ * holds an empty grid.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Media3D;
+using System.Windows.Interop;
+
+using CYNOTEC.TPS.Common.Model.API;
+using CYNOTEC.TPS.Common.Model.Types;
+using ScottPlot;
+using ScottPlot.Drawing;
+using ScottPlot.Plottable;
+
+namespace RaltaTor
+{
+    public partial class PortraitView : UserControl
+    {
+        public PortraitView()
+        {
+            InitializeComponent();
+        }
+    }
+    
+}

@@ -209,10 +209,10 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             var point = metric.EvaluationPoint;
             // A cc evaluation point asks for an absolute volume; every other point unit is read as
             // a percentage of the structure volume.
-            var volumePresentation = (metric.PointUnit == Unit.CubicCentimeter)
+            var volumePresentation = (metric.PointUnit == DvhMetrics.Unit.CubicCentimeter)
                 ? VolumePresentation.AbsoluteCm3
                 : VolumePresentation.Relative;
-            var doseValuePresentation = (metric.OutputUnit == Unit.Gy || metric.OutputUnit == Unit.cGy)
+            var doseValuePresentation = (metric.OutputUnit == DvhMetrics.Unit.Gy || metric.OutputUnit == DvhMetrics.Unit.cGy)
                 ? DoseValuePresentation.Absolute
                 : DoseValuePresentation.Relative;
             var result = planningItem.GetDoseAtVolume(structure, point, volumePresentation,
@@ -220,9 +220,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             // The returned unit depends on the system's dose settings, so a Gy result for a metric
             // written in cGy, or the reverse, fails here instead of showing a number with the
             // wrong unit.
-            if (result.Unit == DoseValue.DoseUnit.Gy && metric.OutputUnit != Unit.Gy ||
-                result.Unit == DoseValue.DoseUnit.cGy && metric.OutputUnit != Unit.cGy ||
-                result.Unit == DoseValue.DoseUnit.Percent && metric.OutputUnit != Unit.Percentage)
+            if (result.Unit == DoseValue.DoseUnit.Gy && metric.OutputUnit != DvhMetrics.Unit.Gy ||
+                result.Unit == DoseValue.DoseUnit.cGy && metric.OutputUnit != DvhMetrics.Unit.cGy ||
+                result.Unit == DoseValue.DoseUnit.Percent && metric.OutputUnit != DvhMetrics.Unit.Percentage)
             {
                 throw new ApplicationException("Dose units do not match: system uses " + result.Unit.ToString() +
                                                ", but script has " + metric.OutputUnit.ToString());
@@ -239,20 +239,20 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             // not valid for volume at dose and throws.
             switch (metric.PointUnit)
             {
-                case Unit.Gy:
+                case DvhMetrics.Unit.Gy:
                     dose = new DoseValue(metric.EvaluationPoint, DoseValue.DoseUnit.Gy);
                     break;
-                case Unit.cGy:
+                case DvhMetrics.Unit.cGy:
                     dose = new DoseValue(metric.EvaluationPoint, DoseValue.DoseUnit.cGy);
                     break;
-                case Unit.Percentage:
+                case DvhMetrics.Unit.Percentage:
                     dose = new DoseValue(metric.EvaluationPoint, DoseValue.DoseUnit.Percent);
                     break;
                 default:
                     throw new ArgumentException("Unknown metric.PointUnit");
             }
 
-            var presentation = (metric.OutputUnit == Unit.CubicCentimeter)
+            var presentation = (metric.OutputUnit == DvhMetrics.Unit.CubicCentimeter)
                 ? VolumePresentation.AbsoluteCm3
                 : VolumePresentation.Relative;
             return planningItem.GetVolumeAtDose(structure, dose, presentation);
@@ -321,8 +321,8 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             if (objectiveWithoutEvalPoint != null)
             {
                 var doseValuePresentation =
-                    (objectiveWithoutEvalPoint.Value.OutputUnit == Unit.Gy ||
-                     objectiveWithoutEvalPoint.Value.OutputUnit == Unit.cGy)
+                    (objectiveWithoutEvalPoint.Value.OutputUnit == DvhMetrics.Unit.Gy ||
+                     objectiveWithoutEvalPoint.Value.OutputUnit == DvhMetrics.Unit.cGy)
                         ? DoseValuePresentation.Absolute
                         : DoseValuePresentation.Relative;
                 // The dose presentation must agree with the output unit, since the unit check
@@ -351,10 +351,10 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                         throw new ArgumentException("Unknown objectiveWithoutEvalPoint.Value.Operation");
                 }
 
-                if (result.Unit == DoseValue.DoseUnit.Gy && objectiveWithoutEvalPoint.Value.OutputUnit != Unit.Gy ||
-                    result.Unit == DoseValue.DoseUnit.cGy && objectiveWithoutEvalPoint.Value.OutputUnit != Unit.cGy ||
+                if (result.Unit == DoseValue.DoseUnit.Gy && objectiveWithoutEvalPoint.Value.OutputUnit != DvhMetrics.Unit.Gy ||
+                    result.Unit == DoseValue.DoseUnit.cGy && objectiveWithoutEvalPoint.Value.OutputUnit != DvhMetrics.Unit.cGy ||
                     result.Unit == DoseValue.DoseUnit.Percent &&
-                    objectiveWithoutEvalPoint.Value.OutputUnit != Unit.Percentage)
+                    objectiveWithoutEvalPoint.Value.OutputUnit != DvhMetrics.Unit.Percentage)
                 {
                     throw new ApplicationException("Dose units do not match: system uses " + result.Unit.ToString() +
                                                    ", but script has " +
@@ -364,13 +364,13 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                 achievedText = result.ValueAsString;
                 switch (objectiveWithoutEvalPoint.Value.OutputUnit)
                 {
-                    case Unit.Gy:
+                    case DvhMetrics.Unit.Gy:
                         calculationUnit = "Gy";
                         break;
-                    case Unit.cGy:
+                    case DvhMetrics.Unit.cGy:
                         calculationUnit = "cGy";
                         break;
-                    case Unit.Percentage:
+                    case DvhMetrics.Unit.Percentage:
                         calculationUnit = "%";
                         break;
                 }
@@ -395,12 +395,12 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                         var volumeAtDose = CalculateVolumeAtDose(structure, planningItem, dvhObjective.Value);
                         switch (dvhObjective.Value.OutputUnit)
                         {
-                            case Unit.CubicCentimeter:
+                            case DvhMetrics.Unit.CubicCentimeter:
                                 // Both volume units round to one decimal; only the unit label set
                                 // below tells them apart.
                                 achievedText = Math.Round(volumeAtDose, 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 break;
-                            case Unit.Percentage:
+                            case DvhMetrics.Unit.Percentage:
                                 achievedText = Math.Round(volumeAtDose, 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
                                 break;
                             default:
@@ -418,16 +418,16 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 
                 switch (dvhObjective.Value.OutputUnit)
                 {
-                    case Unit.Gy:
+                    case DvhMetrics.Unit.Gy:
                         calculationUnit = "Gy";
                         break;
-                    case Unit.cGy:
+                    case DvhMetrics.Unit.cGy:
                         calculationUnit = "cGy";
                         break;
-                    case Unit.CubicCentimeter:
+                    case DvhMetrics.Unit.CubicCentimeter:
                         calculationUnit = "cc";
                         break;
-                    case Unit.Percentage:
+                    case DvhMetrics.Unit.Percentage:
                         calculationUnit = "%";
                         break;
                 }

@@ -93,7 +93,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         {
           table.Caption = m_detailsData.CaptionCustomText;
         }
-        else if (m_detailsData.CaptionMode == CaptionModeEnum.Auto)
+        else if (m_detailsData.CaptionMode == CaptionModeEnum.Default)
         {
           // If the inputObject contains the 'Id' property, then use it as a table caption, because it can contain e.g. "Technique" or "DicomPlanLabel" strings
           if (inputObject is ApiDataObject)

@@ -1,0 +1,286 @@
+// Stand-in for the treatment-planning system's model API (CYNOTEC.TPS.Common.Model.API), which cannot be had here:
+// plain data classes holding real data, with the calculations the parts call (DVH, dose at volume, volume at dose)
+// computed from the stand-in's own dose grid and structure shapes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using CYNOTEC.TPS.Common.Model.Types;
+
+namespace CYNOTEC.TPS.Common.Model.API
+{
+  public abstract class ApiDataObject
+  {
+    public string Id { get; set; }
+    public string Name { get; set; }
+    public override string ToString() => Id;
+  }
+
+  public class User : ApiDataObject { }
+
+  public class Patient : ApiDataObject
+  {
+    public string FirstName { get; set; }
+    public string LastName { get; set; }
+    public List<Course> Courses { get; } = new List<Course>();
+    public List<StructureSet> StructureSets { get; } = new List<StructureSet>();
+  }
+
+  public class Course : ApiDataObject
+  {
+    public Patient Patient { get; set; }
+    public List<PlanSetup> PlanSetups { get; } = new List<PlanSetup>();
+    public List<PlanSum> PlanSums { get; } = new List<PlanSum>();
+  }
+
+  /// <summary>A regular grid: Size voxels along each axis, Res millimetres apart, voxel (0,0,0) centred at Origin.</summary>
+  public abstract class GridObject : ApiDataObject
+  {
+    public int XSize { get; set; }
+    public int YSize { get; set; }
+    public int ZSize { get; set; }
+    public double XRes { get; set; }
+    public double YRes { get; set; }
+    public double ZRes { get; set; }
+    public VVector Origin { get; set; }
+
+    public VVector VoxelCenter(int x, int y, int z) =>
+      new VVector(Origin.x + x * XRes, Origin.y + y * YRes, Origin.z + z * ZRes);
+  }
+
+  public class Image : GridObject
+  {
+    /// <summary>Voxel values, indexed [x, y, z].</summary>
+    public int[,,] Voxels { get; set; }
+    public VVector UserOrigin { get; set; }
+
+    public VVector DicomToUser(VVector dicom, PlanSetup plan) =>
+      new VVector(dicom.x - UserOrigin.x, dicom.y - UserOrigin.y, dicom.z - UserOrigin.z);
+  }
+
+  public class Dose : GridObject
+  {
+    /// <summary>Dose in Gy, indexed [x, y, z].</summary>
+    public double[,,] Values { get; set; }
+  }
+
+  public class StructureSet : ApiDataObject
+  {
+    public Image Image { get; set; }
+    public Patient Patient { get; set; }
+    public List<Structure> Structures { get; } = new List<Structure>();
+  }
+
+  /// <summary>A structure shaped as an ellipsoid: Center and the semi-axes Radii, in millimetres.</summary>
+  public class Structure : ApiDataObject
+  {
+    public string DicomType { get; set; }
+    public VVector Center { get; set; }
+    public VVector Radii { get; set; }
+
+    /// <summary>Volume in cm3.</summary>
+    public double Volume => 4.0 / 3.0 * Math.PI * Radii.x * Radii.y * Radii.z / 1000.0;
+
+    public bool IsEmpty => Radii.x <= 0 || Radii.y <= 0 || Radii.z <= 0;
+
+    public bool IsPointInsideSegment(VVector p)
+    {
+      if (IsEmpty) return false;
+      double dx = (p.x - Center.x) / Radii.x, dy = (p.y - Center.y) / Radii.y, dz = (p.z - Center.z) / Radii.z;
+      return dx * dx + dy * dy + dz * dz <= 1.0;
+    }
+  }
+
+  public class DVHData
+  {
+    public DVHPoint[] CurveData { get; set; }
+    public DoseValue MinDose { get; set; }
+    public DoseValue MaxDose { get; set; }
+    public DoseValue MeanDose { get; set; }
+    public double Volume { get; set; }
+    public double Coverage { get; set; }
+    public double SamplingCoverage { get; set; }
+  }
+
+  public class ClinicalGoal
+  {
+    public int Priority { get; set; }
+    public string StructureId { get; set; }
+    public string ObjectiveAsString { get; set; }
+    public string VariationAcceptableAsString { get; set; }
+    public string ActualValueAsString { get; set; }
+    public GoalEvaluationResult EvaluationResult { get; set; }
+  }
+
+  public abstract class PlanningItem : ApiDataObject
+  {
+    public Course Course { get; set; }
+    public StructureSet StructureSet { get; set; }
+    public Dose Dose { get; set; }
+    /// <summary>The prescribed dose that relative doses refer to.</summary>
+    public DoseValue TotalDose { get; set; } = new DoseValue(0, DoseValue.DoseUnit.Gy);
+    public List<ClinicalGoal> ClinicalGoals { get; } = new List<ClinicalGoal>();
+
+    public List<ClinicalGoal> GetClinicalGoals() => ClinicalGoals;
+
+    /// <summary>Doses (Gy) of the dose-grid voxels whose centres lie inside the structure.</summary>
+    private List<double> DosesInside(Structure structure)
+    {
+      var doses = new List<double>();
+      if (Dose?.Values == null || structure == null) return doses;
+      for (int z = 0; z < Dose.ZSize; z++)
+        for (int y = 0; y < Dose.YSize; y++)
+          for (int x = 0; x < Dose.XSize; x++)
+            if (structure.IsPointInsideSegment(Dose.VoxelCenter(x, y, z)))
+              doses.Add(Dose.Values[x, y, z]);
+      return doses;
+    }
+
+    private DoseValue ToPresentation(double gy, DoseValuePresentation presentation) =>
+      presentation == DoseValuePresentation.Relative
+        ? new DoseValue(TotalDose.Dose > 0 ? 100.0 * gy / TotalDose.Dose : 0, DoseValue.DoseUnit.Percent)
+        : new DoseValue(gy, DoseValue.DoseUnit.Gy);
+
+    private double ToGy(DoseValue dose)
+    {
+      switch (dose.Unit)
+      {
+        case DoseValue.DoseUnit.cGy: return dose.Dose / 100.0;
+        case DoseValue.DoseUnit.Percent: return dose.Dose * TotalDose.Dose / 100.0;
+        default: return dose.Dose;
+      }
+    }
+
+    /// <summary>Cumulative DVH sampled every binWidth (in the presentation's dose unit); null when no dose voxel lies in the structure.</summary>
+    public DVHData GetDVHCumulativeData(Structure structure, DoseValuePresentation dosePresentation, VolumePresentation volumePresentation, double binWidth)
+    {
+      var doses = DosesInside(structure);
+      if (doses.Count == 0) return null;
+      double voxelCc = Dose.XRes * Dose.YRes * Dose.ZRes / 1000.0;
+      double sampledCc = doses.Count * voxelCc;
+      var max = ToPresentation(doses.Max(), dosePresentation);
+      var curve = new List<DVHPoint>();
+      for (double d = 0; d <= max.Dose + binWidth; d += binWidth)
+      {
+        int n = doses.Count(g => ToPresentation(g, dosePresentation).Dose >= d);
+        double volume = volumePresentation == VolumePresentation.Relative ? 100.0 * n / doses.Count : n * voxelCc;
+        curve.Add(new DVHPoint(new DoseValue(d, max.Unit), volume, volumePresentation == VolumePresentation.Relative ? "%" : "cm3"));
+      }
+      return new DVHData
+      {
+        CurveData = curve.ToArray(),
+        MinDose = ToPresentation(doses.Min(), dosePresentation),
+        MaxDose = max,
+        MeanDose = ToPresentation(doses.Average(), dosePresentation),
+        Volume = structure.Volume,
+        Coverage = Math.Min(1.0, sampledCc / structure.Volume),
+        SamplingCoverage = Math.Min(1.0, sampledCc / structure.Volume)
+      };
+    }
+
+    /// <summary>The highest dose that at least the given volume of the structure receives.</summary>
+    public DoseValue GetDoseAtVolume(Structure structure, double volume, VolumePresentation volumePresentation, DoseValuePresentation requestedDosePresentation)
+    {
+      var doses = DosesInside(structure).OrderByDescending(d => d).ToList();
+      if (doses.Count == 0) return ToPresentation(double.NaN, requestedDosePresentation);
+      double voxelCc = Dose.XRes * Dose.YRes * Dose.ZRes / 1000.0;
+      double voxels = volumePresentation == VolumePresentation.Relative ? volume / 100.0 * doses.Count : volume / voxelCc;
+      int index = Math.Max(0, Math.Min(doses.Count - 1, (int)Math.Ceiling(voxels) - 1));
+      return ToPresentation(doses[index], requestedDosePresentation);
+    }
+
+    /// <summary>The volume of the structure that receives at least the given dose.</summary>
+    public double GetVolumeAtDose(Structure structure, DoseValue dose, VolumePresentation requestedVolumePresentation)
+    {
+      var doses = DosesInside(structure);
+      if (doses.Count == 0) return double.NaN;
+      double gy = ToGy(dose);
+      int n = doses.Count(d => d >= gy);
+      return requestedVolumePresentation == VolumePresentation.Relative
+        ? 100.0 * n / doses.Count
+        : n * Dose.XRes * Dose.YRes * Dose.ZRes / 1000.0;
+    }
+  }
+
+  public class PlanSetup : PlanningItem
+  {
+    public List<Beam> Beams { get; } = new List<Beam>();
+    public DoseValue DosePerFraction { get; set; }
+    public int? NumberOfFractions { get; set; }
+    public double TreatmentPercentage { get; set; }
+    public ReferencePoint PrimaryReferencePoint { get; set; }
+    public string PlanNormalizationMethod { get; set; }
+    public double PlanNormalizationValue { get; set; }
+  }
+
+  public class ReferencePoint : ApiDataObject { }
+
+  public class Technique : ApiDataObject { }
+
+  public class Wedge : ApiDataObject { }
+
+  public class PlanSum : PlanningItem
+  {
+    public List<PlanSetup> PlanSetups { get; } = new List<PlanSetup>();
+  }
+
+  public class TreatmentUnitOperatingLimit
+  {
+    public int? Precision { get; set; }
+    public string UnitString { get; set; }
+  }
+
+  public class TreatmentUnitOperatingLimits
+  {
+    public TreatmentUnitOperatingLimit MU { get; set; }
+    public TreatmentUnitOperatingLimit GantryAngle { get; set; }
+    public TreatmentUnitOperatingLimit CollimatorAngle { get; set; }
+    public TreatmentUnitOperatingLimit PatientSupportAngle { get; set; }
+  }
+
+  public class TreatmentUnit : ApiDataObject
+  {
+    public TreatmentUnitOperatingLimits OperatingLimits { get; set; } = new TreatmentUnitOperatingLimits();
+    public string MachineScaleDisplayName { get; set; }
+  }
+
+  public class Beam : ApiDataObject
+  {
+    public PlanSetup Plan { get; set; }
+    public TreatmentUnit TreatmentUnit { get; set; }
+    public MetersetValue Meterset { get; set; }
+    public Technique Technique { get; set; }
+    public string EnergyModeDisplayName { get; set; }
+    public string MLCPlanType { get; set; }
+    public double WeightFactor { get; set; }
+    public List<Wedge> Wedges { get; } = new List<Wedge>();
+    public VVector IsocenterPosition { get; set; }
+    public double SSD { get; set; }
+    public int DoseRate { get; set; }
+    public List<ControlPoint> ControlPoints { get; } = new List<ControlPoint>();
+
+    /// <summary>Angles are stored in the machine scale, which this stand-in shows unchanged.</summary>
+    public double GantryAngleToUser(double value) => value;
+    public double CollimatorAngleToUser(double value) => value;
+    public double PatientSupportAngleToUser(double value) => value;
+
+    /// <summary>Jaw positions, given in mm, shown in cm.</summary>
+    public string JawPositionsToUserString(VRect<double> jaws) =>
+      string.Format(CultureInfo.CurrentCulture, "X1: {0:F1} Y1: {1:F1} X2: {2:F1} Y2: {3:F1}", jaws.X1 / 10, jaws.Y1 / 10, jaws.X2 / 10, jaws.Y2 / 10);
+  }
+
+  public class ControlPoint
+  {
+    public Beam Beam { get; set; }
+    public double GantryAngle { get; set; }
+    public double CollimatorAngle { get; set; }
+    public double PatientSupportAngle { get; set; }
+    public VRect<double> JawPositions { get; set; }
+    public float[,] LeafPositions { get; set; }
+    public double MetersetWeight { get; set; }
+  }
+
+  public class BeamIonControlPoint : ControlPoint { }
+
+  public class Association : ApiDataObject { }
+}

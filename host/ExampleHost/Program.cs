@@ -1,0 +1,100 @@
+// Stands in for the visual-scripting host program, which cannot be had here: it does the host's part for
+// two sample scripts on the sample patient of stubs/ModelAPI. It creates ScriptBase as the runtime host,
+// creates each element with it, hands the element its design-time settings and options, and calls the
+// element's [ActionPackExecuteMethod] method that fits the inputs, handing each result on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using CYNOTEC.TPS.Common.Model.API;
+using CYNOTEC.TPS.VisualScripting.ElementInterface;
+using CYNOTEC.TPS.VisualScripting.ElementLibrary;
+using CYNOTEC.TPS.VisualScripting.ReportActionPack;
+using PropertyPath = CYNOTEC.TPS.VisualScripting.ReportActionPack.PropertyPath;
+
+namespace ExampleHost
+{
+  public static class Program
+  {
+    [STAThread]
+    public static void Main(string[] args)
+    {
+      var script = args.FirstOrDefault() ?? "both";
+      var app = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+      var patient = SamplePatient.Create();
+      var plan = patient.Courses[0].PlanSetups[0];
+      var window = new Window { Title = "Visual Script" };
+      window.Show();
+      using (var host = new ScriptBase())
+      {
+        var context = new ScriptContext { Patient = patient, PlanSetup = plan, CurrentUser = new User { Id = Environment.UserName } };
+        var dictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StructureNameDictionary.xml");
+        host.ExecuteBase(context, window, false, dictionary, script);
+        if (script == "report" || script == "both")
+          RunReportScript(host, plan);
+      }
+      app.Run(window);
+    }
+
+    private static void RunReportScript(ScriptBase host, PlanSetup plan)
+    {
+      var report = Run(new BeginReport(host), null);
+      var dvhs = Run(new CalculateDvh(host), null, plan, plan.StructureSet);
+
+      var metrics = new DvhMetricsData();
+      metrics.DvhMetricLimits.Add(new DvhMetricsData.Metric { StructureId = "PTV", DvhObjective = "V57Gy[%]", Goal = ">95", Must = ">90", Priority = "1" });
+      metrics.DvhMetricLimits.Add(new DvhMetricsData.Metric { StructureId = "External", DvhObjective = "Max[Gy]", Goal = "<65" });
+      var metricTables = Run(new CalculateDvhMetrics(host), metrics, plan);
+      var goalTables = Run(new ClinicalGoals(host), null, plan);
+
+      var beamProperties = new ToTableDetailsData { IsSingleTableSelected = true };
+      beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "Field", PropertyPath = new PropertyPath(typeof(Beam), "Id") });
+      beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "MU", PropertyPath = new PropertyPath(typeof(Beam), "Meterset") });
+      beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "SSD", PropertyPath = new PropertyPath(typeof(Beam), "SSD") });
+      var beamTables = Run(new ToTable(host), beamProperties, plan.Beams);
+
+      foreach (var tables in new[] { metricTables, goalTables, beamTables })
+      {
+        report = Run(new ToReport(host), null, report, tables);
+        Run(new ToView(host), null, tables);
+        Run(new ToFile(host), new ToFileDetailsData { FolderPath = ((ReportData)report).Path, FileNamePrefix = "table" }, tables);
+      }
+      report = Run(new ToReport(host), null, report, dvhs);
+      Run(new ToView(host), null, dvhs);
+      Run(new ToFile(host), new ToFileDetailsData { FolderPath = ((ReportData)report).Path, FileNamePrefix = "dvh" }, dvhs);
+
+      var image = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.png");
+      report = Run(new EmbedImage(host), new AddImageDetailsData { ImagePath = image, ImageInBytes = File.ReadAllBytes(image), Caption = "Sample image" }, report);
+      report = Run(new EmbedPdf(host), null, report);
+      var screenshot = new EmbedScreenshot(host);
+      screenshot.SetDetailsText("Screenshot");
+      report = Run(screenshot, null, report);
+      Run(new EndReport(host), null, report);
+    }
+
+    /// <summary>
+    /// Hands the element its design data and the first value of each option it allows, then calls the
+    /// execute method whose parameters take the inputs.
+    /// </summary>
+    private static object Run(VisualScriptElement element, object designData, params object[] inputs)
+    {
+      if (element.DesignTimeDetails != null)
+      {
+        element.DesignTimeDetails.IncomingType = inputs.Select(i => i.GetType()).ToArray();
+        if (designData != null)
+          element.DesignTimeDetails.Data = designData;
+      }
+      foreach (var option in element.AllowedOptions)
+        element.SetOption(option.Key, option.Value.First());
+
+      var method = element.GetType().GetMethods()
+        .Where(m => m.GetCustomAttributes(typeof(ActionPackExecuteMethodAttribute), true).Any())
+        .First(m => m.GetParameters().Length == inputs.Length &&
+                    m.GetParameters().Zip(inputs, (p, i) => p.ParameterType.IsInstanceOfType(i)).All(fits => fits));
+      var result = method.Invoke(element, inputs);
+      // Lazy results are read once here, as the host does before handing them to the next element.
+      return result is IEnumerable<DVHData> dvhs ? dvhs.ToList() : result;
+    }
+  }
+}

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Windows.Documents;
 using CYNOTEC.TPS.Common.Model.API;
 using CYNOTEC.TPS.VisualScripting.ElementInterface;
 using CYNOTEC.TPS.VisualScripting.ElementLibrary;
@@ -33,6 +34,8 @@ namespace ExampleHost
         host.ExecuteBase(context, window, false, dictionary, script);
         if (script == "report" || script == "both")
           RunReportScript(host, plan);
+        if (script == "flow" || script == "both")
+          RunFlowScript(host, plan);
       }
       app.Run(window);
     }
@@ -71,6 +74,20 @@ namespace ExampleHost
       screenshot.SetDetailsText("Screenshot");
       report = Run(screenshot, null, report);
       Run(new EndReport(host), null, report);
+    }
+
+    /// <summary>
+    /// Begin Flow makes the document; the blocks of each flow element are added to it in script order.
+    /// </summary>
+    private static FlowDocument RunFlowScript(ScriptBase host, PlanSetup plan)
+    {
+      var document = (FlowDocument)Run(new BeginFlowDocumentAP.BeginFlowPackElement(host), null);
+      var beamProperties = new ToTableDetailsData { IsSingleTableSelected = true };
+      beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "Field", PropertyPath = new PropertyPath(typeof(Beam), "Id") });
+      beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "MU", PropertyPath = new PropertyPath(typeof(Beam), "Meterset") });
+      var tables = Run(new ToTable(host), beamProperties, plan.Beams);
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new TableToFlowAP.TableToFlowPackElement(host), null, tables));
+      return document;
     }
 
     /// <summary>

@@ -209,7 +209,7 @@ namespace EndFlowDocumentAPEXT
             // order on the page.
             Visual v = docPages.GetPage(pg).Visual;
             tempRender.Render(v);
-            tempSection.Blocks.Add(new BlockUIContainer(new Image { Source = tempRender }));
+            tempSection.Blocks.Add(new BlockUIContainer(new System.Windows.Controls.Image { Source = tempRender }));
 
             if (documentProperties.bFooter)
             {

@@ -87,6 +87,14 @@ namespace ExampleHost
       beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "MU", PropertyPath = new PropertyPath(typeof(Beam), "Meterset") });
       var tables = Run(new ToTable(host), beamProperties, plan.Beams);
       document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new TableToFlowAP.TableToFlowPackElement(host), null, tables));
+
+      var band = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel { bPatientId = true, bPatientName = true, bPageNumber = true };
+      var endFlow = new EndFlowDocumentAPEXT.EndFlowDocumentViewModel.SimpleDocumentProperties
+      {
+        bHeader = true, bFooter = true, HeaderLeft = band, HeaderRight = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel { bDateTime = true },
+        FooterLeft = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel { bUserName = true }, FooterRight = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel()
+      };
+      Run(new EndFlowDocumentAPEXT.EndFlowEXTPackElement(host), endFlow, document);
       return document;
     }
 

@@ -64,13 +64,4 @@ namespace CYNOTEC.TPS.VisualScripting.ElementInterface
     public TKey Key { get; set; }
     public TValue Value { get; set; }
   }
-
-  /// <summary>The patient, plan and user a script runs for.</summary>
-  public class ScriptContext
-  {
-    public Patient Patient { get; set; }
-    public PlanSetup PlanSetup { get; set; }
-    public PlanSum PlanSum { get; set; }
-    public User CurrentUser { get; set; }
-  }
 }

@@ -22,6 +22,7 @@ namespace CYNOTEC.TPS.Common.Model.API
   {
     public string FirstName { get; set; }
     public string LastName { get; set; }
+    public DateTime? DateOfBirth { get; set; }
     public List<Course> Courses { get; } = new List<Course>();
     public List<StructureSet> StructureSets { get; } = new List<StructureSet>();
   }
@@ -283,4 +284,13 @@ namespace CYNOTEC.TPS.Common.Model.API
   public class BeamIonControlPoint : ControlPoint { }
 
   public class Association : ApiDataObject { }
+
+  /// <summary>The patient, plan and user a script runs for.</summary>
+  public class ScriptContext
+  {
+    public Patient Patient { get; set; }
+    public PlanSetup PlanSetup { get; set; }
+    public PlanSum PlanSum { get; set; }
+    public User CurrentUser { get; set; }
+  }
 }

@@ -9,7 +9,7 @@ namespace CYNOTEC.TPS.Common.Model.API
   {
     public static Patient Create()
     {
-      var patient = new Patient { Id = "SAMPLE01", FirstName = "Jane", LastName = "Doe" };
+      var patient = new Patient { Id = "SAMPLE01", FirstName = "Jane", LastName = "Doe", DateOfBirth = new DateTime(1960, 5, 17) };
       var image = new Image { Id = "CT1", XSize = 40, YSize = 40, ZSize = 20, XRes = 5, YRes = 5, ZRes = 5, Origin = new VVector(-97.5, -97.5, -47.5) };
       var dose = new Dose { Id = "Dose", XSize = 40, YSize = 40, ZSize = 20, XRes = 5, YRes = 5, ZRes = 5, Origin = image.Origin };
       image.Voxels = new int[40, 40, 20];

@@ -87,6 +87,11 @@ namespace ExampleHost
       beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "MU", PropertyPath = new PropertyPath(typeof(Beam), "Meterset") });
       var tables = Run(new ToTable(host), beamProperties, plan.Beams);
       document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new TableToFlowAP.TableToFlowPackElement(host), null, tables));
+      // Empty settings make the CT table, reference points and structure detail load their default selections.
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new CTTableAP.CTDetailPackElement(host), new CTTableAP.ViewModels.CTDesignViewModel.CTDetails(), plan));
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new FieldSummaryAP.GSFieldSummaryPackElement(host), null, plan));
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new ReferencePointTableAP.ReferencePointsPackElement(host), new ReferencePointTableAP.ViewModels.ReferencePointDesignViewModel.ReferencePointDetails(), plan));
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new StructureDetailAP.StructureDetailPackElement(host), new StructureDetailAP.StructureDesignViewModel.StructureDetails(), plan, plan.StructureSet.Structures));
 
       var band = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel { bPatientId = true, bPatientName = true, bPageNumber = true };
       var endFlow = new EndFlowDocumentAPEXT.EndFlowDocumentViewModel.SimpleDocumentProperties

@@ -10,6 +10,9 @@ namespace CYNOTEC.TPS.VisualScripting.ElementInterface
   /// <summary>Base class of every element the host shows in its designer and runs.</summary>
   public abstract class VisualScriptElement
   {
+    protected VisualScriptElement() { }
+    protected VisualScriptElement(IVisualScriptElementRuntimeHost host) { }
+
     public ElementDescription Description { get; set; }
     public string CategorizationTag { get; set; }
     public abstract string DisplayName { get; }
@@ -35,6 +38,10 @@ namespace CYNOTEC.TPS.VisualScripting.ElementInterface
   /// <summary>Marks the methods the host calls to execute an element.</summary>
   [AttributeUsage(AttributeTargets.Method)]
   public sealed class ActionPackExecuteMethodAttribute : Attribute { }
+
+  /// <summary>Marks an assembly as an action pack whose elements the host loads.</summary>
+  [AttributeUsage(AttributeTargets.Assembly)]
+  public sealed class ActionPackDLLAttribute : Attribute { }
 
   /// <summary>Settings an element edits at design time and reads back at run time.</summary>
   public interface IDesignTimeDetails

@@ -54,15 +54,35 @@ namespace CYNOTEC.TPS.Common.Model.API
     /// <summary>Voxel values, indexed [x, y, z].</summary>
     public int[,,] Voxels { get; set; }
     public VVector UserOrigin { get; set; }
+    public string Comment { get; set; }
+    public DateTime? CreationDateTime { get; set; }
+    public PatientOrientation ImagingOrientation { get; set; }
+    public Series Series { get; set; }
 
     public VVector DicomToUser(VVector dicom, PlanSetup plan) =>
       new VVector(dicom.x - UserOrigin.x, dicom.y - UserOrigin.y, dicom.z - UserOrigin.z);
+  }
+
+  /// <summary>The images of one acquisition: the 3D image and its 2D slices.</summary>
+  public class Series : ApiDataObject
+  {
+    public SeriesModality Modality { get; set; }
+    public string ImagingDeviceId { get; set; }
+    public List<Image> Images { get; } = new List<Image>();
   }
 
   public class Dose : GridObject
   {
     /// <summary>Dose in Gy, indexed [x, y, z].</summary>
     public double[,,] Values { get; set; }
+
+    /// <summary>Dose of the voxel nearest the point; NaN outside the grid.</summary>
+    public DoseValue GetDoseToPoint(VVector p)
+    {
+      int x = (int)Math.Round((p.x - Origin.x) / XRes), y = (int)Math.Round((p.y - Origin.y) / YRes), z = (int)Math.Round((p.z - Origin.z) / ZRes);
+      bool inside = x >= 0 && x < XSize && y >= 0 && y < YSize && z >= 0 && z < ZSize;
+      return new DoseValue(inside ? Values[x, y, z] : double.NaN, DoseValue.DoseUnit.Gy);
+    }
   }
 
   public class StructureSet : ApiDataObject
@@ -78,6 +98,8 @@ namespace CYNOTEC.TPS.Common.Model.API
     public string DicomType { get; set; }
     public VVector Center { get; set; }
     public VVector Radii { get; set; }
+    public bool IsHighResolution { get; set; }
+    public List<StructureCodeInfo> StructureCodeInfos { get; } = new List<StructureCodeInfo>();
 
     /// <summary>Volume in cm3.</summary>
     public double Volume => 4.0 / 3.0 * Math.PI * Radii.x * Radii.y * Radii.z / 1000.0;
@@ -120,6 +142,7 @@ namespace CYNOTEC.TPS.Common.Model.API
     public Dose Dose { get; set; }
     /// <summary>The prescribed dose that relative doses refer to.</summary>
     public DoseValue TotalDose { get; set; } = new DoseValue(0, DoseValue.DoseUnit.Gy);
+    public DoseValuePresentation DoseValuePresentation { get; set; }
     public List<ClinicalGoal> ClinicalGoals { get; } = new List<ClinicalGoal>();
 
     public List<ClinicalGoal> GetClinicalGoals() => ClinicalGoals;
@@ -205,7 +228,8 @@ namespace CYNOTEC.TPS.Common.Model.API
 
   public class PlanSetup : PlanningItem
   {
-    public List<Beam> Beams { get; } = new List<Beam>();
+    internal List<Beam> BeamList { get; } = new List<Beam>();
+    public IEnumerable<Beam> Beams => BeamList;
     public DoseValue DosePerFraction { get; set; }
     public int? NumberOfFractions { get; set; }
     public double TreatmentPercentage { get; set; }
@@ -214,7 +238,22 @@ namespace CYNOTEC.TPS.Common.Model.API
     public double PlanNormalizationValue { get; set; }
   }
 
-  public class ReferencePoint : ApiDataObject { }
+  public class ExternalPlanSetup : PlanSetup
+  {
+    public List<ReferencePoint> ReferencePoints { get; } = new List<ReferencePoint>();
+  }
+
+  public class ReferencePoint : ApiDataObject
+  {
+    public DoseValue SessionDoseLimit { get; set; }
+    public DoseValue DailyDoseLimit { get; set; }
+    public DoseValue TotalDoseLimit { get; set; }
+    /// <summary>DICOM position of the point; null when it has none.</summary>
+    public VVector? Location { get; set; }
+
+    public bool HasLocation(PlanSetup plan) => Location.HasValue;
+    public VVector GetReferencePointLocation(PlanSetup plan) => Location.Value;
+  }
 
   public class Technique : ApiDataObject { }
 
@@ -253,6 +292,8 @@ namespace CYNOTEC.TPS.Common.Model.API
     public Technique Technique { get; set; }
     public string EnergyModeDisplayName { get; set; }
     public string MLCPlanType { get; set; }
+    public int BeamNumber { get; set; }
+    public bool IsSetupField { get; set; }
     public double WeightFactor { get; set; }
     public List<Wedge> Wedges { get; } = new List<Wedge>();
     public VVector IsocenterPosition { get; set; }

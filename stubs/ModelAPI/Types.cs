@@ -19,6 +19,7 @@ namespace CYNOTEC.TPS.Common.Model.Types
     public string UnitAsString => Unit == DoseUnit.Percent ? "%" : Unit.ToString();
     public string ValueAsString => Dose.ToString("F3", CultureInfo.InvariantCulture);
     public override string ToString() => ValueAsString + " " + UnitAsString;
+    public static DoseValue operator /(DoseValue dose, double divisor) => new DoseValue(dose.Dose / divisor, dose.Unit);
   }
 
   /// <summary>A point of a cumulative DVH: dose and the volume receiving at least that dose.</summary>
@@ -52,6 +53,21 @@ namespace CYNOTEC.TPS.Common.Model.Types
     public MetersetValue(double value, string unit) { Value = value; Unit = unit; }
     public double Value { get; }
     public string Unit { get; }
+  }
+
+  public enum PatientOrientation
+  {
+    NoOrientation, Sitting, FeetFirstDecubitusLeft, FeetFirstDecubitusRight, FeetFirstProne, FeetFirstSupine,
+    HeadFirstDecubitusLeft, HeadFirstDecubitusRight, HeadFirstProne, HeadFirstSupine
+  }
+
+  public enum SeriesModality { CT, MR, PT, RTIMAGE, Other }
+
+  public struct StructureCodeInfo
+  {
+    public StructureCodeInfo(string codingScheme, string code) { CodingScheme = codingScheme; Code = code; }
+    public string CodingScheme { get; }
+    public string Code { get; }
   }
 
   public enum GoalEvaluationResult { NotEvaluated, Passed, WithinVariationAcceptable, Failed }

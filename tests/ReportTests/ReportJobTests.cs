@@ -67,7 +67,7 @@ namespace ReportTests
     [Fact]
     public void PropertyPath_FormatsBeamValuesWithTheTreatmentUnitsPrecision()
     {
-      var beam = SamplePlan().Beams[0];
+      var beam = SamplePlan().Beams.First();
 
       var meterset = new PropertyPath(typeof(Beam), "Meterset").GetFormattedValue(beam);
       var ssd = new PropertyPath(typeof(Beam), "SSD").GetFormattedValue(beam);

@@ -82,6 +82,12 @@ namespace ExampleHost
     private static FlowDocument RunFlowScript(ScriptBase host, PlanSetup plan)
     {
       var document = (FlowDocument)Run(new BeginFlowDocumentAP.BeginFlowPackElement(host), null);
+      var title = new TextInputAP.ViewModel.TextInputDesignViewModel.TextInputDetails { InputText = "Plan report", Alignment = "Center", FontSize = 20, FontColor = "#000080", Margin = 10, bBold = true };
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new TextInputAP.TextInputGatewayElement(host), title));
+      var image = new ImageInsertAP.ViewModels.ImageInsertDesignViewModel.ImageInsertDetails { ImageSource = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.png"), ImageWidth = 120, ImageHeight = 80, Alignment = "Right" };
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new ImageInsertAP.ImageInsertGSElement(host), image));
+      var planLine = new TextInputAPExt.ViewModel.TextInputDesignViewModel.TextInputDetails { InputText = "Plan {PlanId} of {PatientName} ({PatientId}), course {CourseId}, printed by {UserId}", Alignment = "Left", FontSize = 12, FontColor = "#000000", Margin = 10, bItalic = true };
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new TextInputAPExt.TextInputGatewayElement(host), planLine));
       var beamProperties = new ToTableDetailsData { IsSingleTableSelected = true };
       beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "Field", PropertyPath = new PropertyPath(typeof(Beam), "Id") });
       beamProperties.Rows.Add(new PropertyPathWithDisplayName { DisplayName = "MU", PropertyPath = new PropertyPath(typeof(Beam), "Meterset") });

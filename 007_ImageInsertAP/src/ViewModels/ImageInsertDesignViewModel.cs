@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Windows.Input;
-using TextInputAP.Handlers;
+using TextInputAPExt.Handlers;
 using CYNOTEC.TPS.Common.Model.Types;
 using CYNOTEC.TPS.VisualScripting.ElementInterface;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using CYNOTEC.TPS.Common.Model.API;
 using CYNOTEC.TPS.VisualScripting.ElementInterface;
-using CYNOTEC.TPS.VisualScripting.ElementInterface.Common;
 using System.Runtime.CompilerServices;
 using System.Windows.Documents;
 using StructureDetailAP.ViewModels;

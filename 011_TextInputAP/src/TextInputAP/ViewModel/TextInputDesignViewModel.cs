@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TextInputAP.Handlers;
+using TextInputAPExt.Handlers;
 using TextInputAP.Views;
 using CYNOTEC.TPS.Common.Model.Types;
 using CYNOTEC.TPS.VisualScripting.ElementInterface;

@@ -7,7 +7,6 @@
  * ScottPlot figures and renders them into WPF image sources. Each step reads fields written by an
  * earlier step, so the order inside initialize must be kept.
  */
-using RaltaTor.Resources.WPF.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

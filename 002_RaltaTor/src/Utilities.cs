@@ -193,6 +193,82 @@ namespace RaltaTor
         }
 
         /// <summary>
+        /// Double version of MaximumOf2D; an empty array returns Double.MinValue.
+        /// </summary>
+        public static double MaximumOf2D(double[,] array2DIn)
+        {
+            double max = Double.MinValue;
+            foreach (double val in array2DIn)
+            {
+                if (val > max)
+                    max = val;
+            }
+            return max;
+        }
+
+        /// <summary>
+        /// Int version of MinimumOf2D; an empty array returns Int32.MaxValue.
+        /// </summary>
+        public static int MinimumOf2D(int[,] array2DIn)
+        {
+            int min = Int32.MaxValue;
+            foreach (int val in array2DIn)
+            {
+                if (val < min)
+                    min = val;
+            }
+            return min;
+        }
+
+        /// <summary>
+        /// Double version of Scale2D: multiplies every element of the caller's array and returns it.
+        /// </summary>
+        public static double[,] Scale2D(double[,] array2DIn, double scalefactor)
+        {
+            for (int i = 0; i < array2DIn.GetLength(0); i++)
+            {
+                for (int j = 0; j < array2DIn.GetLength(1); j++)
+                {
+                    array2DIn[i, j] *= scalefactor;
+                }
+            }
+            return array2DIn;
+        }
+
+        /// <summary>
+        /// Copy in which cells without dose (zero or less) are null, so the heatmap leaves them clear.
+        /// </summary>
+        public static double?[,] ConvertToDNull(double[,] array)
+        {
+            double?[,] arrayOut = new double?[array.GetLength(0), array.GetLength(1)];
+            for (int i = 0; i < array.GetLength(0); i++)
+            {
+                for (int j = 0; j < array.GetLength(1); j++)
+                {
+                    arrayOut[i, j] = array[i, j] > 0 ? array[i, j] : (double?)null;
+                }
+            }
+            return arrayOut;
+        }
+
+        /// <summary>
+        /// Per-cell opacity of the dose wash: 1 where the dose reaches minDose, the lowest isodose level,
+        /// and 0 below it.
+        /// </summary>
+        public static double?[,] Opacity(double[,] doses, double minDose)
+        {
+            double?[,] opacity = new double?[doses.GetLength(0), doses.GetLength(1)];
+            for (int i = 0; i < doses.GetLength(0); i++)
+            {
+                for (int j = 0; j < doses.GetLength(1); j++)
+                {
+                    opacity[i, j] = doses[i, j] >= minDose ? 1 : 0;
+                }
+            }
+            return opacity;
+        }
+
+        /// <summary>
         /// Explicit triple loop over all three axes. It finds the same maximum a foreach would, and
         /// returns Int32.MinValue for an empty array.
         /// </summary>
@@ -429,7 +505,7 @@ namespace RaltaTor
         /// and sliceIndex 2 gives a 4x6 result with [i,k] = a[i,2,k]. An axis outside 0..2, or an
         /// index outside that axis, throws IndexOutOfRangeException before anything is allocated.
         /// </summary>
-        public static int[,] SliceOf3DArray(int[,,] array, int sliceDimension, int sliceIndex, bool parallel, bool unsafePtr = false)
+        public static int[,] SliceOf3DArray(int[,,] array, int sliceDimension, int sliceIndex, bool parallel = true, bool unsafePtr = false)
         {
             int[,,] localArr = array;
             int xSize = localArr.GetLength(0);

@@ -1,6 +1,6 @@
 /*
  * Code-behind for the landscape user control; its constructor only loads the XAML layout, which
- * holds an empty grid.
+ * shows the plot title and the three slice images.
  */
 using System.Windows;
 using System.Windows.Controls;

@@ -98,6 +98,8 @@ namespace ExampleHost
       document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new FieldSummaryAP.GSFieldSummaryPackElement(host), null, plan));
       document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new ReferencePointTableAP.ReferencePointsPackElement(host), new ReferencePointTableAP.ViewModels.ReferencePointDesignViewModel.ReferencePointDetails(), plan));
       document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new StructureDetailAP.StructureDetailPackElement(host), new StructureDetailAP.StructureDesignViewModel.StructureDetails(), plan, plan.StructureSet.Structures));
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new RaltaTor.OrthogonalViewAP(host), new RaltaTor.SimpleDesignViewModel(), plan, plan.StructureSet.Structures));
+      document.Blocks.AddRange((IEnumerable<BlockUIContainer>)Run(new FieldDRRAP.DRRPackElement(host), new FieldDRRAP.ViewModels.DRRDesignViewModel.DRRDesignData { bTarget = true }, plan));
 
       var band = new EndFlowDocumentAPEXT.Models.HeaderFooterDesignModel { bPatientId = true, bPatientName = true, bPageNumber = true };
       var endFlow = new EndFlowDocumentAPEXT.EndFlowDocumentViewModel.SimpleDocumentProperties

@@ -44,6 +44,9 @@ namespace CYNOTEC.TPS.Common.Model.API
     public double YRes { get; set; }
     public double ZRes { get; set; }
     public VVector Origin { get; set; }
+    public VVector XDirection { get; set; } = new VVector(1, 0, 0);
+    public VVector YDirection { get; set; } = new VVector(0, 1, 0);
+    public VVector ZDirection { get; set; } = new VVector(0, 0, 1);
 
     public VVector VoxelCenter(int x, int y, int z) =>
       new VVector(Origin.x + x * XRes, Origin.y + y * YRes, Origin.z + z * ZRes);
@@ -58,6 +61,16 @@ namespace CYNOTEC.TPS.Common.Model.API
     public DateTime? CreationDateTime { get; set; }
     public PatientOrientation ImagingOrientation { get; set; }
     public Series Series { get; set; }
+    public int Level { get; set; }
+    public int Window { get; set; }
+
+    /// <summary>Copies plane z of the voxels into buffer[x, y].</summary>
+    public void GetVoxels(int z, int[,] buffer)
+    {
+      for (int x = 0; x < XSize; x++)
+        for (int y = 0; y < YSize; y++)
+          buffer[x, y] = Voxels[x, y, z];
+    }
 
     public VVector DicomToUser(VVector dicom, PlanSetup plan) =>
       new VVector(dicom.x - UserOrigin.x, dicom.y - UserOrigin.y, dicom.z - UserOrigin.z);
@@ -75,6 +88,44 @@ namespace CYNOTEC.TPS.Common.Model.API
   {
     /// <summary>Dose in Gy, indexed [x, y, z].</summary>
     public double[,,] Values { get; set; }
+    /// <summary>The plan whose prescription and dose presentation DoseMax3D follows.</summary>
+    internal PlanningItem Plan { get; set; }
+    public List<Isodose> Isodoses { get; } = new List<Isodose>();
+
+    private (int x, int y, int z) MaxVoxel()
+    {
+      var max = (x: 0, y: 0, z: 0);
+      for (int z = 0; z < ZSize; z++)
+        for (int y = 0; y < YSize; y++)
+          for (int x = 0; x < XSize; x++)
+            if (Values[x, y, z] > Values[max.x, max.y, max.z]) max = (x, y, z);
+      return max;
+    }
+
+    /// <summary>The highest dose, in percent of the prescription unless the plan shows absolute doses.</summary>
+    public DoseValue DoseMax3D
+    {
+      get
+      {
+        var (x, y, z) = MaxVoxel();
+        return Plan.DoseValuePresentation == DoseValuePresentation.Absolute
+          ? new DoseValue(Values[x, y, z], DoseValue.DoseUnit.Gy)
+          : new DoseValue(100.0 * Values[x, y, z] / Plan.TotalDose.Dose, DoseValue.DoseUnit.Percent);
+      }
+    }
+
+    public VVector DoseMax3DLocation
+    {
+      get { var (x, y, z) = MaxVoxel(); return VoxelCenter(x, y, z); }
+    }
+
+    /// <summary>Stored voxel values of plane z into buffer[x, y], in mGy.</summary>
+    public void GetVoxels(int z, int[,] buffer)
+    {
+      for (int x = 0; x < XSize; x++)
+        for (int y = 0; y < YSize; y++)
+          buffer[x, y] = (int)Math.Round(Values[x, y, z] * 1000);
+    }
 
     /// <summary>Dose of the voxel nearest the point; NaN outside the grid.</summary>
     public DoseValue GetDoseToPoint(VVector p)
@@ -100,6 +151,46 @@ namespace CYNOTEC.TPS.Common.Model.API
     public VVector Radii { get; set; }
     public bool IsHighResolution { get; set; }
     public List<StructureCodeInfo> StructureCodeInfos { get; } = new List<StructureCodeInfo>();
+    /// <summary>Display colour as 0xAARRGGBB; Color shows it as the WPF colour.</summary>
+    public uint ColorArgb { get; set; } = 0xFFFF0000;
+    public System.Windows.Media.Color Color => System.Windows.Media.Color.FromArgb((byte)(ColorArgb >> 24), (byte)(ColorArgb >> 16), (byte)(ColorArgb >> 8), (byte)ColorArgb);
+    /// <summary>Image the structure was drawn on; its planes are the contour planes.</summary>
+    internal Image Image { get; set; }
+
+    /// <summary>Triangle mesh of the ellipsoid surface: 16 latitude bands of 32 points each; null when empty.</summary>
+    public System.Windows.Media.Media3D.MeshGeometry3D MeshGeometry
+    {
+      get
+      {
+        if (IsEmpty) return null;
+        var mesh = new System.Windows.Media.Media3D.MeshGeometry3D();
+        const int bands = 16, segments = 32;
+        for (int i = 0; i <= bands; i++)
+          for (int j = 0; j < segments; j++)
+          {
+            double theta = Math.PI * i / bands, phi = 2 * Math.PI * j / segments;
+            mesh.Positions.Add(new System.Windows.Media.Media3D.Point3D(Center.x + Radii.x * Math.Sin(theta) * Math.Cos(phi),
+              Center.y + Radii.y * Math.Sin(theta) * Math.Sin(phi), Center.z + Radii.z * Math.Cos(theta)));
+          }
+        for (int i = 0; i < bands; i++)
+          for (int j = 0; j < segments; j++)
+          {
+            int a = i * segments + j, b = i * segments + (j + 1) % segments, c = a + segments, d = b + segments;
+            foreach (var index in new[] { a, c, b, b, c, d }) mesh.TriangleIndices.Add(index);
+          }
+        return mesh;
+      }
+    }
+
+    /// <summary>The outline where image plane z cuts the ellipsoid, 32 points in DICOM coordinates; none when it misses.</summary>
+    public VVector[][] GetContoursOnImagePlane(int z)
+    {
+      double planeZ = Image.Origin.z + z * Image.ZRes, dz = (planeZ - Center.z) / Radii.z;
+      if (IsEmpty || Math.Abs(dz) >= 1) return new VVector[0][];
+      double scale = Math.Sqrt(1 - dz * dz);
+      return new[] { Enumerable.Range(0, 32).Select(j => new VVector(Center.x + scale * Radii.x * Math.Cos(Math.PI * j / 16),
+        Center.y + scale * Radii.y * Math.Sin(Math.PI * j / 16), planeZ)).ToArray() };
+    }
 
     /// <summary>Volume in cm3.</summary>
     public double Volume => 4.0 / 3.0 * Math.PI * Radii.x * Radii.y * Radii.z / 1000.0;
@@ -144,6 +235,7 @@ namespace CYNOTEC.TPS.Common.Model.API
     public DoseValue TotalDose { get; set; } = new DoseValue(0, DoseValue.DoseUnit.Gy);
     public DoseValuePresentation DoseValuePresentation { get; set; }
     public List<ClinicalGoal> ClinicalGoals { get; } = new List<ClinicalGoal>();
+    public List<Structure> StructuresSelectedForDvh { get; } = new List<Structure>();
 
     public List<ClinicalGoal> GetClinicalGoals() => ClinicalGoals;
 
@@ -236,6 +328,17 @@ namespace CYNOTEC.TPS.Common.Model.API
     public ReferencePoint PrimaryReferencePoint { get; set; }
     public string PlanNormalizationMethod { get; set; }
     public double PlanNormalizationValue { get; set; }
+    public PatientOrientation TreatmentOrientation { get; set; }
+    public string TargetVolumeID { get; set; }
+  }
+
+  /// <summary>An isodose level and its colour (0xAARRGGBB; Color shows it as the WPF colour).</summary>
+  public class Isodose
+  {
+    public Isodose(DoseValue level, uint colorArgb) { Level = level; ColorArgb = colorArgb; }
+    public DoseValue Level { get; }
+    public uint ColorArgb { get; }
+    public System.Windows.Media.Color Color => System.Windows.Media.Color.FromArgb((byte)(ColorArgb >> 24), (byte)(ColorArgb >> 16), (byte)(ColorArgb >> 8), (byte)ColorArgb);
   }
 
   public class ExternalPlanSetup : PlanSetup
@@ -300,6 +403,61 @@ namespace CYNOTEC.TPS.Common.Model.API
     public double SSD { get; set; }
     public int DoseRate { get; set; }
     public List<ControlPoint> ControlPoints { get; } = new List<ControlPoint>();
+    private Image referenceImage;
+
+    /// <summary>In-plane axes of the beam's eye view at the isocentre (u across, v = head) and the beam direction d.</summary>
+    private (VVector u, VVector d) BeamAxes()
+    {
+      double g = ControlPoints[0].GantryAngle * Math.PI / 180;
+      return (new VVector(Math.Cos(g), Math.Sin(g), 0), new VVector(-Math.Sin(g), Math.Cos(g), 0));
+    }
+
+    /// <summary>
+    /// The DRR of the plan's CT: 64 x 64 pixels of 4 mm at the isocentre plane, each the sum of the CT values
+    /// sampled every 2 mm along the beam direction through that pixel.
+    /// </summary>
+    public Image ReferenceImage
+    {
+      get
+      {
+        if (referenceImage != null || Plan?.StructureSet?.Image == null) return referenceImage;
+        var ct = Plan.StructureSet.Image;
+        var (u, d) = BeamAxes();
+        const int size = 64;
+        const double res = 4;
+        referenceImage = new Image { Id = Id + " DRR", XSize = size, YSize = size, ZSize = 1, XRes = res, YRes = res, ZRes = 1, Voxels = new int[size, size, 1] };
+        double reach = Math.Max(ct.XSize * ct.XRes, ct.YSize * ct.YRes);
+        for (int px = 0; px < size; px++)
+          for (int py = 0; py < size; py++)
+          {
+            double a = (px - size / 2) * res, b = (size / 2 - py) * res, sum = 0;
+            for (double t = -reach; t <= reach; t += 2)
+            {
+              int x = (int)Math.Round((IsocenterPosition.x + a * u.x + t * d.x - ct.Origin.x) / ct.XRes);
+              int y = (int)Math.Round((IsocenterPosition.y + a * u.y + t * d.y - ct.Origin.y) / ct.YRes);
+              int z = (int)Math.Round((IsocenterPosition.z + b - ct.Origin.z) / ct.ZRes);
+              if (x >= 0 && x < ct.XSize && y >= 0 && y < ct.YSize && z >= 0 && z < ct.ZSize) sum += ct.Voxels[x, y, z];
+            }
+            referenceImage.Voxels[px, py, 0] = (int)sum;
+          }
+        return referenceImage;
+      }
+    }
+
+    /// <summary>
+    /// The structure's outline projected along the beam onto the isocentre plane: 32 points in mm from the
+    /// central axis, x across and y towards the feet as in the reference image.
+    /// </summary>
+    public System.Windows.Point[][] GetStructureOutlines(Structure structure, bool inBEV)
+    {
+      if (structure.IsEmpty) return new System.Windows.Point[0][];
+      var (u, _) = BeamAxes();
+      double cu = (structure.Center.x - IsocenterPosition.x) * u.x + (structure.Center.y - IsocenterPosition.y) * u.y;
+      double cv = structure.Center.z - IsocenterPosition.z;
+      double ru = Math.Sqrt(Math.Pow(structure.Radii.x * u.x, 2) + Math.Pow(structure.Radii.y * u.y, 2));
+      return new[] { Enumerable.Range(0, 32).Select(j => new System.Windows.Point(cu + ru * Math.Cos(Math.PI * j / 16),
+        -(cv + structure.Radii.z * Math.Sin(Math.PI * j / 16)))).ToArray() };
+    }
 
     /// <summary>Angles are stored in the machine scale, which this stand-in shows unchanged.</summary>
     public double GantryAngleToUser(double value) => value;

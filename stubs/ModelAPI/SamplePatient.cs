@@ -10,7 +10,7 @@ namespace CYNOTEC.TPS.Common.Model.API
     public static Patient Create()
     {
       var patient = new Patient { Id = "SAMPLE01", FirstName = "Jane", LastName = "Doe", DateOfBirth = new DateTime(1960, 5, 17) };
-      var image = new Image { Id = "CT1", Name = "Pelvis", Comment = "Planning CT", ImagingOrientation = PatientOrientation.HeadFirstSupine, XSize = 40, YSize = 40, ZSize = 20, XRes = 5, YRes = 5, ZRes = 5, Origin = new VVector(-97.5, -97.5, -47.5) };
+      var image = new Image { Id = "CT1", Name = "Pelvis", Comment = "Planning CT", ImagingOrientation = PatientOrientation.HeadFirstSupine, Level = 500, Window = 600, XSize = 40, YSize = 40, ZSize = 20, XRes = 5, YRes = 5, ZRes = 5, Origin = new VVector(-97.5, -97.5, -47.5) };
       var dose = new Dose { Id = "Dose", XSize = 40, YSize = 40, ZSize = 20, XRes = 5, YRes = 5, ZRes = 5, Origin = image.Origin };
       image.Voxels = new int[40, 40, 20];
       image.Series = new Series { Id = "CT series 1", Modality = SeriesModality.CT, ImagingDeviceId = "CT scanner" };
@@ -23,6 +23,12 @@ namespace CYNOTEC.TPS.Common.Model.API
       structureSet.Structures.Add(new Structure { Id = "Rectum", DicomType = "ORGAN", Center = new VVector(0, 45, 0), Radii = new VVector(12, 12, 30) });
       structureSet.Structures.Add(new Structure { Id = "Bladder", DicomType = "ORGAN", Center = new VVector(0, -50, 0), Radii = new VVector(20, 20, 15) });
       structureSet.Structures[2].StructureCodeInfos.Add(new StructureCodeInfo("FMA", "14544"));
+      uint[] colors = { 0xFF00FF00, 0xFFFF0000, 0xFFA52A2A, 0xFFFFFF00 };
+      for (int i = 0; i < 4; i++)
+      {
+        structureSet.Structures[i].ColorArgb = colors[i];
+        structureSet.Structures[i].Image = image;
+      }
       var body = structureSet.Structures[0];
       for (int z = 0; z < 20; z++)
         for (int y = 0; y < 40; y++)
@@ -47,6 +53,11 @@ namespace CYNOTEC.TPS.Common.Model.API
         }
       };
       plan.ReferencePoints.Add(plan.PrimaryReferencePoint);
+      plan.TreatmentOrientation = PatientOrientation.HeadFirstSupine;
+      plan.TargetVolumeID = "PTV";
+      dose.Plan = plan;
+      foreach (var (percent, color) in new[] { (30.0, 0xFF0000FFu), (50.0, 0xFF00FFFFu), (80.0, 0xFF00FF00u), (95.0, 0xFFFFFF00u), (100.0, 0xFFFF8000u), (103.0, 0xFFFF0000u) })
+        dose.Isodoses.Add(new Isodose(new DoseValue(percent, DoseValue.DoseUnit.Percent), color));
       var unit = new TreatmentUnit { Id = "LINAC1", MachineScaleDisplayName = "IEC61217" };
       unit.OperatingLimits.MU = new TreatmentUnitOperatingLimit { Precision = 1, UnitString = "MU" };
       unit.OperatingLimits.GantryAngle = new TreatmentUnitOperatingLimit { Precision = 1, UnitString = "deg" };

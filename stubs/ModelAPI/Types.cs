@@ -16,6 +16,7 @@ namespace CYNOTEC.TPS.Common.Model.Types
 
     public double Dose { get; }
     public DoseUnit Unit { get; }
+    public bool IsAbsoluteDoseValue => Unit == DoseUnit.Gy || Unit == DoseUnit.cGy;
     public string UnitAsString => Unit == DoseUnit.Percent ? "%" : Unit.ToString();
     public string ValueAsString => Dose.ToString("F3", CultureInfo.InvariantCulture);
     public override string ToString() => ValueAsString + " " + UnitAsString;

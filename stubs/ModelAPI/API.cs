@@ -153,9 +153,12 @@ namespace CYNOTEC.TPS.Common.Model.API
     public List<StructureCodeInfo> StructureCodeInfos { get; } = new List<StructureCodeInfo>();
     /// <summary>Display colour as 0xAARRGGBB; Color shows it as the WPF colour.</summary>
     public uint ColorArgb { get; set; } = 0xFFFF0000;
-    public System.Windows.Media.Color Color => System.Windows.Media.Color.FromArgb((byte)(ColorArgb >> 24), (byte)(ColorArgb >> 16), (byte)(ColorArgb >> 8), (byte)ColorArgb);
+    public System.Windows.Media.Color Color => ColorOf(ColorArgb);
     /// <summary>Image the structure was drawn on; its planes are the contour planes.</summary>
     internal Image Image { get; set; }
+
+    internal static System.Windows.Media.Color ColorOf(uint argb) =>
+      System.Windows.Media.Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
 
     /// <summary>Triangle mesh of the ellipsoid surface: 16 latitude bands of 32 points each; null when empty.</summary>
     public System.Windows.Media.Media3D.MeshGeometry3D MeshGeometry
@@ -338,7 +341,7 @@ namespace CYNOTEC.TPS.Common.Model.API
     public Isodose(DoseValue level, uint colorArgb) { Level = level; ColorArgb = colorArgb; }
     public DoseValue Level { get; }
     public uint ColorArgb { get; }
-    public System.Windows.Media.Color Color => System.Windows.Media.Color.FromArgb((byte)(ColorArgb >> 24), (byte)(ColorArgb >> 16), (byte)(ColorArgb >> 8), (byte)ColorArgb);
+    public System.Windows.Media.Color Color => Structure.ColorOf(ColorArgb);
   }
 
   public class ExternalPlanSetup : PlanSetup
@@ -430,13 +433,14 @@ namespace CYNOTEC.TPS.Common.Model.API
         for (int px = 0; px < size; px++)
           for (int py = 0; py < size; py++)
           {
-            double a = (px - size / 2) * res, b = (size / 2 - py) * res, sum = 0;
-            for (double t = -reach; t <= reach; t += 2)
+            double a = (px - size / 2) * res, sum = 0;
+            // The beam runs in the transverse plane, so each ray stays on one CT plane.
+            int z = (int)Math.Round((IsocenterPosition.z + (size / 2 - py) * res - ct.Origin.z) / ct.ZRes);
+            for (double t = -reach; z >= 0 && z < ct.ZSize && t <= reach; t += 2)
             {
               int x = (int)Math.Round((IsocenterPosition.x + a * u.x + t * d.x - ct.Origin.x) / ct.XRes);
               int y = (int)Math.Round((IsocenterPosition.y + a * u.y + t * d.y - ct.Origin.y) / ct.YRes);
-              int z = (int)Math.Round((IsocenterPosition.z + b - ct.Origin.z) / ct.ZRes);
-              if (x >= 0 && x < ct.XSize && y >= 0 && y < ct.YSize && z >= 0 && z < ct.ZSize) sum += ct.Voxels[x, y, z];
+              if (x >= 0 && x < ct.XSize && y >= 0 && y < ct.YSize) sum += ct.Voxels[x, y, z];
             }
             referenceImage.Voxels[px, py, 0] = (int)sum;
           }

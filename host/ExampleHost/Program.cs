@@ -18,10 +18,14 @@ namespace ExampleHost
 {
   public static class Program
   {
+    /// <summary>With the design argument, each element's design screen opens before it runs.</summary>
+    private static bool s_design;
+
     [STAThread]
     public static void Main(string[] args)
     {
-      var script = args.FirstOrDefault() ?? "both";
+      s_design = args.Contains("design");
+      var script = args.FirstOrDefault(a => a != "design") ?? "both";
       var app = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
       var patient = SamplePatient.Create();
       var plan = patient.Courses[0].PlanSetups[0];
@@ -31,13 +35,15 @@ namespace ExampleHost
       {
         var context = new ScriptContext { Patient = patient, PlanSetup = plan, CurrentUser = new User { Id = Environment.UserName } };
         var dictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StructureNameDictionary.xml");
-        host.ExecuteBase(context, window, false, dictionary, script);
+        host.ExecuteBase(context, window, true, dictionary, script);
         if (script == "report" || script == "both")
           RunReportScript(host, plan);
         if (script == "flow" || script == "both")
           RunFlowScript(host, plan);
+        // Closing the script window ends the program; the host closes the console window with it.
+        app.ShutdownMode = ShutdownMode.OnMainWindowClose;
+        app.Run(window);
       }
-      app.Run(window);
     }
 
     private static void RunReportScript(ScriptBase host, PlanSetup plan)
@@ -112,8 +118,8 @@ namespace ExampleHost
     }
 
     /// <summary>
-    /// Hands the element its design data and the first value of each option it allows, then calls the
-    /// execute method whose parameters take the inputs.
+    /// Hands the element its design data (with the design argument, after showing its design screen) and the
+    /// first value of each option it allows, then calls the execute method whose parameters take the inputs.
     /// </summary>
     private static object Run(VisualScriptElement element, object designData, params object[] inputs)
     {
@@ -122,6 +128,12 @@ namespace ExampleHost
         element.DesignTimeDetails.IncomingType = inputs.Select(i => i.GetType()).ToArray();
         if (designData != null)
           element.DesignTimeDetails.Data = designData;
+        // The designer's dialog: closing it counts as OK.
+        if (s_design && element.RequiresDetailedView && element.DesignTimeDetails.View != null)
+        {
+          new Window { Title = element.DisplayName, Content = element.DesignTimeDetails.View, SizeToContent = SizeToContent.WidthAndHeight }.ShowDialog();
+          element.DesignTimeDetails.SaveChanges();
+        }
       }
       foreach (var option in element.AllowedOptions)
         element.SetOption(option.Key, option.Value.First());

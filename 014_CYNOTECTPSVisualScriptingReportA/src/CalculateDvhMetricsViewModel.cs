@@ -241,10 +241,8 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 
       public void SaveChanges()
       {
-        // The committed list takes the working rows, and the working copy is then emptied until
-        // DiscardChanges refills it.
+        // The committed list takes the working rows, which stay the rows that Data returns.
         DataRows = TempDataRows.ToList();
-        TempDataRows.Clear();
       }
 
       public void DiscardChanges()

@@ -128,11 +128,17 @@ namespace ExampleHost
         element.DesignTimeDetails.IncomingType = inputs.Select(i => i.GetType()).ToArray();
         if (designData != null)
           element.DesignTimeDetails.Data = designData;
-        // The designer's dialog: closing it counts as OK.
+        // The designer's dialog: closing it counts as OK when the content is valid, else its changes are discarded.
         if (s_design && element.RequiresDetailedView && element.DesignTimeDetails.View != null)
         {
           new Window { Title = element.DisplayName, Content = element.DesignTimeDetails.View, SizeToContent = SizeToContent.WidthAndHeight }.ShowDialog();
-          element.DesignTimeDetails.SaveChanges();
+          if (element.DesignTimeDetails.IsContentValid)
+            element.DesignTimeDetails.SaveChanges();
+          else
+          {
+            element.DesignTimeDetails.DiscardChanges();
+            System.Diagnostics.Trace.WriteLine($"{element.DisplayName}: invalid design changes discarded.");
+          }
         }
       }
       foreach (var option in element.AllowedOptions)

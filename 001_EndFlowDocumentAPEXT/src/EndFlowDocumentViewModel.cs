@@ -231,32 +231,37 @@ namespace EndFlowDocumentAPEXT
 
 
             /// <summary>
-            /// Flags are copied, and content models are shared by reference, so later edits to a
-            /// model's fields appear in both copies.
+            /// Flags are copied, and content models are kept as copies, so later edits to a
+            /// model's fields don't reach the saved state.
             /// </summary>
             public void SaveChanges()
             {
                 this.DocumentKeep.bOpenDocument = this.DocumentLayout.bOpenDocument;
                 this.DocumentKeep.bHeader = this.DocumentLayout.bHeader;
                 this.DocumentKeep.bFooter = this.DocumentLayout.bFooter;
-                this.DocumentKeep.LeftHeaderContent = this.DocumentLayout.LeftHeaderContent;
-                this.DocumentKeep.RightHeaderContent = this.DocumentLayout.RightHeaderContent;
-                this.DocumentKeep.LeftFooterContent = this.DocumentLayout.LeftFooterContent;
-                this.DocumentKeep.RightFooterContent = this.DocumentLayout.RightFooterContent;
+                this.DocumentKeep.LeftHeaderContent = this.DocumentLayout.LeftHeaderContent.Copy();
+                this.DocumentKeep.RightHeaderContent = this.DocumentLayout.RightHeaderContent.Copy();
+                this.DocumentKeep.LeftFooterContent = this.DocumentLayout.LeftFooterContent.Copy();
+                this.DocumentKeep.RightFooterContent = this.DocumentLayout.RightFooterContent.Copy();
             }
 
             /// <summary>
-            /// Restores the saved flags and model references from DocumentKeep.
+            /// Restores the saved flags and copies of the saved models from DocumentKeep, and tells
+            /// the view that the models changed.
             /// </summary>
             public void DiscardChanges()
             {
                 this.DocumentLayout.bOpenDocument = this.DocumentKeep.bOpenDocument;
                 this.DocumentLayout.bHeader = this.DocumentKeep.bHeader;
                 this.DocumentLayout.bFooter = this.DocumentKeep.bFooter;
-                this.DocumentLayout.LeftHeaderContent = this.DocumentKeep.LeftHeaderContent;
-                this.DocumentLayout.RightHeaderContent = this.DocumentKeep.RightHeaderContent;
-                this.DocumentLayout.LeftFooterContent = this.DocumentKeep.LeftFooterContent;
-                this.DocumentLayout.RightFooterContent = this.DocumentKeep.RightFooterContent;
+                this.DocumentLayout.LeftHeaderContent = this.DocumentKeep.LeftHeaderContent.Copy();
+                this.DocumentLayout.RightHeaderContent = this.DocumentKeep.RightHeaderContent.Copy();
+                this.DocumentLayout.LeftFooterContent = this.DocumentKeep.LeftFooterContent.Copy();
+                this.DocumentLayout.RightFooterContent = this.DocumentKeep.RightFooterContent.Copy();
+                foreach (string content in new[] { "LeftHeaderContent", "RightHeaderContent", "LeftFooterContent", "RightFooterContent" })
+                {
+                    this.DocumentLayout.OnPropertyChanged(content);
+                }
             }
         }
 

@@ -206,9 +206,16 @@ namespace EndFlowDocumentAPEXT
 
             }
             // Blocks are added in order header, page image, footer, which sets their vertical
-            // order on the page.
+            // order on the page. The whole source page is drawn scaled down into the shorter
+            // bitmap, keeping its proportions, so its bottom is not cut off.
             Visual v = docPages.GetPage(pg).Visual;
-            tempRender.Render(v);
+            DrawingVisual scaledPage = new DrawingVisual();
+            using (DrawingContext dc = scaledPage.RenderOpen())
+            {
+                dc.DrawRectangle(new VisualBrush(v) { ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(0, 0, width, height), Stretch = Stretch.Uniform },
+                    null, new Rect(0, 0, tempRender.PixelWidth, tempRender.PixelHeight));
+            }
+            tempRender.Render(scaledPage);
             tempSection.Blocks.Add(new BlockUIContainer(new System.Windows.Controls.Image { Source = tempRender }));
 
             if (documentProperties.bFooter)

@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 
 namespace RaltaTor
 {
-    public class IxlaTro_DesignTimeModel
+    public class IxlaTro_DesignTimeModel : INotifyPropertyChanged
     {
         /// <summary>
         /// Raised by each setter on every assignment, even one that leaves the value unchanged.

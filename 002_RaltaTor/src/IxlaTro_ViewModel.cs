@@ -942,6 +942,7 @@ namespace RaltaTor
             // and the output pixels share one scale.
             Bitmap imageT = _plotT.Render(resolution, resolution);
             imageT.Save(memoryT, System.Drawing.Imaging.ImageFormat.Bmp);
+            imageT.Dispose();
             BitmapImage bitmapimageT = new BitmapImage();
             bitmapimageT.BeginInit();
             // Saving leaves the stream positioned at its end, so it is rewound before the
@@ -957,6 +958,7 @@ namespace RaltaTor
             MemoryStream memoryS = new MemoryStream();
             Bitmap imageS = _plotS.Render(resolution, resolution);
             imageS.Save(memoryS, System.Drawing.Imaging.ImageFormat.Bmp);
+            imageS.Dispose();
             BitmapImage bitmapimageS = new BitmapImage();
             bitmapimageS.BeginInit();
             memoryS.Seek(0, System.IO.SeekOrigin.Begin);
@@ -969,6 +971,7 @@ namespace RaltaTor
             MemoryStream memoryC = new MemoryStream();
             Bitmap imageC = _plotC.Render(resolution, resolution);
             imageC.Save(memoryC, System.Drawing.Imaging.ImageFormat.Bmp);
+            imageC.Dispose();
             BitmapImage bitmapimageC = new BitmapImage();
             bitmapimageC.BeginInit();
             memoryC.Seek(0, System.IO.SeekOrigin.Begin);

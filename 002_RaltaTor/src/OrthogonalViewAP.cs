@@ -94,6 +94,16 @@ namespace RaltaTor
             bool isPlanSetup = false;
             bool isPlanSum = false;
 
+            //Check if Plan is not null
+            if (ps == null)
+            {
+                ErrorViewModel evm = new ErrorViewModel("Error in Print Orthogonal Views: Plan is null", 16);
+                ErrorView ew = new ErrorView() { DataContext = evm };                
+                buc.Add(new BlockUIContainer(ew));
+                
+                return buc;
+            }
+
             // Plan setups are searched before plan sums, so an Id shared by both resolves to the
             // plan setup.
             if (ps.Course.PlanSetups.Where(x => x.Id == ps.Id).FirstOrDefault() != null)
@@ -113,16 +123,6 @@ namespace RaltaTor
             // This orientation value is what the decubitus, sitting and undefined check below
             // tests.
             PatientOrientation orientation = plan.TreatmentOrientation;
-
-            //Check if Plan is not null
-            if (ps == null)
-            {
-                ErrorViewModel evm = new ErrorViewModel("Error in Print Orthogonal Views: Plan is null", 16);
-                ErrorView ew = new ErrorView() { DataContext = evm };                
-                buc.Add(new BlockUIContainer(ew));
-                
-                return buc;
-            }
 
             //Check if Dose is not null
             if (ps.Dose == null)

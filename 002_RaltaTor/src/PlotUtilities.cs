@@ -682,8 +682,10 @@ namespace RaltaTor
             // Renders the plot at full quality and scale 1, saves it as BMP into memory, and loads
             // that into a WPF BitmapImage.
             MemoryStream ms = new MemoryStream();
-            System.Drawing.Bitmap bitmap = plot.GetBitmap(false, 1.0);
-            bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            using (System.Drawing.Bitmap bitmap = plot.GetBitmap(false, 1.0))
+            {
+                bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
 
             BitmapImage image = new BitmapImage();
             image.BeginInit();

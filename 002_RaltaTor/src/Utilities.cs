@@ -1052,17 +1052,17 @@ namespace RaltaTor
         /// Sweeps every index pair (j1, j2), swaps the pair, scores the tour with path, and keeps a
         /// shorter result or a longer one with probability exp(-|difference|/sig). sig starts at 1
         /// and is multiplied by 0.99 after each sweep. Example: a difference of 2 at sig 1 is
-        /// accepted with probability about 0.135. The run stops once the accepted count reaches 100
-        /// times the point count, checked before each sweep.
+        /// accepted with probability about 0.135. The run stops once a sweep accepts no exchange or
+        /// the accepted count reaches 100 times the point count, both checked before each sweep.
         /// </summary>
         public static (double[] xs, double[] ys) myanneal(double[] xs, double[] ys, double [] thetas)
         {
-            // All four local arrays refer to the caller's xs and ys, so swaps act on those arrays,
-            // and the returned tuple holds the same two arrays.
+            // dumxs and dumys are the caller's xs and ys, so accepted swaps act on those arrays,
+            // and the returned tuple holds the same two arrays. Each exchange is tried on copies.
             double[] dumxs  = xs;
             double[] dumys  = ys;
-            double[] dumxCopy = xs;
-            double[] dumyCopy = ys;
+            double[] dumxCopy = (double[])xs.Clone();
+            double[] dumyCopy = (double[])ys.Clone();
 
             double pathLen = path(dumxs,dumys);
             Console.WriteLine(String.Format("initial path length {0}", pathLen));
@@ -1078,6 +1078,7 @@ namespace RaltaTor
                 // sweeps.
                 if (count >= 100 * xs.Length)
                     break;
+                lastpath = pathLen;
                 int j1 = 0;
                 int j2 = 0;
                 for (j1 = 0; j1 < xs.Length; ++j1)
@@ -1105,8 +1106,8 @@ namespace RaltaTor
                                 ++count;
                             }
                         }
-                        dumxCopy = dumxs;
-                        dumyCopy = dumys;
+                        dumxCopy = (double[])dumxs.Clone();
+                        dumyCopy = (double[])dumys.Clone();
                     }
                 }
                 sig = sig * .99;
@@ -1117,16 +1118,16 @@ namespace RaltaTor
 
         /// <summary>
         /// Same pairwise exchange scheme as myanneal, but sig starts at 10 and the loop runs while
-        /// fewer than 10 times the point count have been accepted. The count is tested only between
-        /// full sweeps, so it can pass that limit. Each accepted exchange is logged, and the
-        /// caller's arrays are the ones acted on and returned.
+        /// fewer than 10 times the point count have been accepted and the last sweep accepted one.
+        /// The count is tested only between full sweeps, so it can pass that limit. Each accepted
+        /// exchange is logged, and the caller's arrays are the ones acted on and returned.
         /// </summary>
         public static (double[] xs, double[] ys) myanneal2(double[] xs, double[] ys, double[] thetas)
         {
             double[] dumxs = xs;
             double[] dumys = ys;
-            double[] dumxCopy = xs;
-            double[] dumyCopy = ys;
+            double[] dumxCopy = (double[])xs.Clone();
+            double[] dumyCopy = (double[])ys.Clone();
 
             double pathLen = path(dumxs, dumys);
             Console.WriteLine(String.Format("initial path length {0}", pathLen));
@@ -1137,8 +1138,9 @@ namespace RaltaTor
             int count = 0;
             double sig = 10;
 
-            while(count < 10*xs.Length)
+            while(count < 10*xs.Length && pathLen != lastpath)
             {
+                lastpath = pathLen;
                 int j1 = 0;
                 int j2 = 0;
 
@@ -1171,8 +1173,8 @@ namespace RaltaTor
 
                             }
                         }
-                        dumxCopy = dumxs;
-                        dumyCopy = dumys;
+                        dumxCopy = (double[])dumxs.Clone();
+                        dumyCopy = (double[])dumys.Clone();
          
                     }
                 }
@@ -1238,7 +1240,7 @@ namespace RaltaTor
             // cities in the ordered list, choose the overall furthest city. 
             // Calculate the path length with the city inserted at each position of the ordered list
             // and keep the position with the shortest path.
-            while (xs1.Count > 1)
+            while (xs1.Count > 0)
             {
                 // The first comparison always replaces this start value. The strict > below keeps
                 // the earliest routed point on ties.
@@ -1321,9 +1323,9 @@ namespace RaltaTor
         }
 
         /// <summary>
-        /// Scans the points starting from index 1 and returns the index and distance of the one
-        /// farthest from (x, y). The &gt;= test hands ties to the later index. With fewer than two
-        /// entries, no comparison runs and the result is (-1, Double.MinValue).
+        /// Scans all the points and returns the index and distance of the one farthest from (x, y).
+        /// The &gt;= test hands ties to the later index. With no entries, no comparison runs and
+        /// the result is (-1, Double.MinValue).
         /// </summary>
         public static (int maxIndex,double maxDistance) furthestIndex(double[] xs, double[] ys, double x, double y)
         {
@@ -1331,7 +1333,7 @@ namespace RaltaTor
             double maxDistance = Double.MinValue;
             double dis = 0.0;
 
-            for (int i = 1; i < xs.Length; ++i)
+            for (int i = 0; i < xs.Length; ++i)
             {
                 // Distances use alen, so x values come first, then y values.
                 dis = alen(xs[i], x, ys[i], y);

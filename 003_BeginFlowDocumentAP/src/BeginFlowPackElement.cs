@@ -47,9 +47,8 @@ namespace BeginFlowDocumentAP
                 flowViewModel.SetDefaultFontDetails();
                 documentDetails.FontStyle = flowViewModel.SelectedFontStyle;
                 documentDetails.FontSize = flowViewModel.SelectedFontSize;
-                // Both width and height take PageHeight here, so a default document is 816 by 816
-                // rather than the view model's 816 by 1056.
-                documentDetails.PageWidth = flowViewModel.PageHeight; //at this time we are creating a Landscape Document. Where Pagewidth = DocumentHeight
+                // The view model's default page: landscape, 1056 wide by 816 high.
+                documentDetails.PageWidth = flowViewModel.PageWidth;
                 documentDetails.PageHeight = flowViewModel.PageHeight;
             }
 
@@ -57,8 +56,8 @@ namespace BeginFlowDocumentAP
             document.FontFamily = new FontFamily(documentDetails.FontStyle);
             document.PageHeight = documentDetails.PageHeight;
             document.PageWidth = documentDetails.PageWidth;
-            // Padding of 50 on every side leaves 716 by 716 of content area on the default 816
-            // page.
+            // Padding of 50 on every side leaves 956 by 716 of content area on the default 1056
+            // by 816 page.
             document.PagePadding = new Thickness(50);
             document.ColumnGap = 0;
             // Column width equals the page width and the gap is zero, so the text flows in a

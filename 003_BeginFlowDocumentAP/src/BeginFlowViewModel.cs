@@ -83,8 +83,8 @@ namespace BeginFlowDocumentAP
                     {
                         int w = PageHeight;
                         int h = PageWidth;
-                        PageWidth = h;
-                        PageHeight = w;
+                        PageWidth = w;
+                        PageHeight = h;
                     }
                 }
             }

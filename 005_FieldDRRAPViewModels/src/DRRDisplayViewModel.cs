@@ -76,12 +76,13 @@ namespace FieldDRRAP.ViewModels
                 YSize = beamImage.YSize;
                 xRes = beamImage.XRes;
                 yRes = beamImage.YRes;
-                int[,] tempVoxels = new int[YSize, XSize];
+                // GetVoxels fills the buffer as [x, y]; vox holds it row by row.
+                int[,] tempVoxels = new int[XSize, YSize];
                 beamImage.GetVoxels(0, tempVoxels);
                 int[] vox = new int[XSize * YSize];
-                for (int i = 0; i < YSize; i++)
+                for (int i = 0; i < XSize; i++)
                 {
-                    for (int j = 0; j < XSize; j++)
+                    for (int j = 0; j < YSize; j++)
                     {
                         vox[i + (XSize * j)] = tempVoxels[i, j];
                     }

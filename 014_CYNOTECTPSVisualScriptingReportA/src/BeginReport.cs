@@ -45,6 +45,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 
       // Add a default section
       ReportSection beginSection = new ReportSection();
+      reportDocument.Sections.Add(beginSection);
       ReportData reportData =
         new ReportData(reportDocument, m_runtimeHost.Context.Patient, ReportData.ReportRendering.Pdf, destDir);
 

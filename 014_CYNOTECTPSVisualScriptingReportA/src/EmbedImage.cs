@@ -39,11 +39,10 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       // Copy the incoming image to the report folder.
       Image image;
       // The image comes from the bytes stored at design time, not from the chosen file, so the
-      // source file need not still exist when the script runs.
-      using (MemoryStream ms = new MemoryStream(((AddImageDetailsData)m_designTimeDetails.Data).ImageInBytes))
-      {
-        image = Image.FromStream(ms);
-      }
+      // source file need not still exist when the script runs. The stream stays open as long as
+      // the image, as GDI+ requires.
+      MemoryStream ms = new MemoryStream(((AddImageDetailsData)m_designTimeDetails.Data).ImageInBytes);
+      image = Image.FromStream(ms);
 
       // Inputted image path is replaced with a new file path
       string imagePath = reportData.Path + "\\image_" + sm_imageCounter + ".jpg";
@@ -56,8 +55,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       }
       finally
       {
-        // Disposed in finally so the bitmap is released even when saving fails.
+        // Disposed in finally so the bitmap and its stream are released even when saving fails.
         image.Dispose();
+        ms.Dispose();
       }
 
       // Create ReportImage for ReportData.

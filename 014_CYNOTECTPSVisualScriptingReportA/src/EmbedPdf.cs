@@ -546,11 +546,15 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                         m_embedOnlyEclipseReports.IsEnabled = true;
                     }
 
-                    // The check box is only ever set to checked here, never cleared. Its Checked
-                    // handler is what copies the flag into m_data.
+                    // The check box follows the loaded flag. Its Checked and Unchecked handlers are
+                    // what copy the flag into m_data.
                     if ((value as EmbedPdfDetails).EmbedOnlyEclipsePdfReports)
                     {
                         m_embedOnlyEclipseReports.IsChecked = true;
+                    }
+                    else
+                    {
+                        m_embedOnlyEclipseReports.IsChecked = false;
                     }
 
                     if (m_data.EmbeddedPdfPostHandling == EmbedPdfDetails.EmbeddedPdfPostHandlings.DoNothing)

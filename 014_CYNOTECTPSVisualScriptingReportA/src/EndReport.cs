@@ -62,6 +62,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             // SaveToHtml, so it is deleted together with the caller's files.
             m_filesToDelete = new List<string>();
             m_filesToDelete.AddRange(reportData.FilesToDelete);
+            // Documents embedded by an earlier run of this instance are not appended again.
+            m_embedDocument = false;
+            m_embedDocumentFilePaths.Clear();
 
             // Any earlier PDF of the same name is removed so the converter writes a new file.
             if (File.Exists(ReportPdfFullFilepath))
@@ -111,7 +114,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             return filenameWithoutExtension;
         }
 
-        public static bool IsEndActionThreadRunning { get; private set; }
+        public static bool IsEndActionThreadRunning => sm_endActionThreadCount > 0;
+
+        private static int sm_endActionThreadCount;
 
         private string ReportHtmlFilename { get; set; }
 
@@ -120,9 +125,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         private void ExecuteEndActionThread(ReportEndAction action, object data, string reportPath,
             string scriptName, string username, string patientId)
         {
-            // This flag is static, so it is shared by every EndReport instance. It is cleared in
+            // This count is static, so it is shared by every EndReport instance. It is lowered in
             // the finally block whether conversion succeeds or throws.
-            IsEndActionThreadRunning = true;
+            Interlocked.Increment(ref sm_endActionThreadCount);
             var staThread = new Thread(() =>
             {
                 try
@@ -157,7 +162,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                 }
                 finally
                 {
-                    IsEndActionThreadRunning = false;
+                    Interlocked.Decrement(ref sm_endActionThreadCount);
                 }
             });
 
@@ -507,11 +512,11 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 
             for (var i = 0; i < table.RowCount; ++i)
             {
+                if (i == 0 && table.HasHeaderRow) { continue; }
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 
                 for (var j = 0; j < table.ColumnCount; ++j)
                 {
-                    if (i == 0 && table.HasHeaderRow) { continue; }
                     AddTableCell(table, writer, i, j);
                 }
 
@@ -720,9 +725,10 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         /// <param name="extension">Example:  .txt, .doc, .html</param>
         private static bool IsAssociated(string extension)
         {
-            return Registry
-              .ClassesRoot.OpenSubKey(extension, false) !=
-                    null;
+            using (var key = Registry.ClassesRoot.OpenSubKey(extension, false))
+            {
+                return key != null;
+            }
         }
 
         public override IEnumerable<KeyValuePair<string, IEnumerable<string>>> AllowedOptions

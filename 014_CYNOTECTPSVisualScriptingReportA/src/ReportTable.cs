@@ -19,9 +19,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       get { return m_columnCount; }
       set
       {
-        // The check adds the old value to the new one, so setting a value twice counts both. For
-        // example, setting 60 and then 50 fails even though 50 is under the limit.
-        if (m_columnCount + value > MaxColumnCount)
+        if (value > MaxColumnCount)
         {
           throw new ApplicationException("Maximum column count of a table exceeded (" + MaxColumnCount + ")");
         }
@@ -34,8 +32,8 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       get { return m_rowCount; }
       set
       {
-        // Same summed check as for columns, with a limit of 999 rows.
-        if (m_rowCount + value > MaxRowCount)
+        // Same check as for columns, with a limit of 999 rows.
+        if (value > MaxRowCount)
         {
           throw new ApplicationException("Maximum row count of a table exceeded (" + MaxRowCount + ")");
         }

@@ -117,9 +117,8 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
     private static string AddCsvSeparator(ReportTable table, int i, string csvText)
     {
       // Ends a line after the last cell of each row, for example at i = 2 and i = 5 in a 3-column
-      // table. The i != 0 check means a one-column table puts a separator, not a line break, after
-      // its first cell.
-      if (i != 0 && (i + 1) % table.ColumnCount == 0)
+      // table.
+      if ((i + 1) % table.ColumnCount == 0)
       {
         csvText += Environment.NewLine;
       }
@@ -154,10 +153,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 
     private static string GetFormattedCsvCellString(string text)
     {
-      // Quoting follows the usual CSV rule: quote cells that contain a quote, comma or line break,
-      // and double any inner quotes. The culture's list separator is not checked, so a cell
-      // holding a ";" is left unquoted.
-      if (text.IndexOfAny("\",\n\r".ToCharArray()) > -1)
+      // Quoting follows the usual CSV rule: quote cells that contain a quote, comma, the culture's
+      // list separator or a line break, and double any inner quotes.
+      if (text.IndexOfAny(("\",\n\r" + CultureInfo.CurrentCulture.TextInfo.ListSeparator).ToCharArray()) > -1)
       {
         text = "\"" + text.Replace("\"", "\"\"") + "\"";
       }

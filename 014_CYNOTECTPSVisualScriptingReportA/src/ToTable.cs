@@ -52,11 +52,6 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       if (!properties.Any())
         return tables;
 
-      // Calls that return early for null input or no selected properties are not counted.
-      if (m_scriptBase.ReportTableCount >= MaxReportTables)
-        throw new ApplicationException("Maximum number of tables exceeded (" + MaxReportTables + ")");
-      m_scriptBase.ReportTableCount++;
-
       List<object> inputObjectList = new List<object>();
       // Any enumerable input, including a string, is treated as a collection of items.
       var isEnumerable = typeof(System.Collections.IEnumerable).IsAssignableFrom(input.GetType());
@@ -66,6 +61,12 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         inputObjectList.Add(input);
       if (!inputObjectList.Any())
         return tables;
+
+      // Calls that return early for null input, no selected properties or an empty collection
+      // are not counted.
+      if (m_scriptBase.ReportTableCount >= MaxReportTables)
+        throw new ApplicationException("Maximum number of tables exceeded (" + MaxReportTables + ")");
+      m_scriptBase.ReportTableCount++;
 
       // A collection input always gives one table with one row per item. A single object gives one
       // two-column table unless a single table is selected.

@@ -75,6 +75,10 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                 m_isSingleTableSelected.Visibility = Visibility.Collapsed;
                 m_isSingleTableSelected.IsChecked = false;
             }
+            else
+            {
+                m_isSingleTableSelected.Visibility = Visibility.Visible;
+            }
             // The object placeholder carries no properties, so existing rows keep their current
             // root rather than being rebased onto it.
             if (m_rootType == typeof(object))

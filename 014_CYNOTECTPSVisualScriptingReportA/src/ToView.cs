@@ -90,7 +90,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                 headers = Enumerable.Range(1, table.ColumnCount + 1).Select(n => "Column " + n).ToArray();
             }
 
-            table.Cells.First();
+            table.Cells.FirstOrDefault();
 
             for (var i = 0; i < table.ColumnCount; i++)
             {

@@ -1,3 +1,4 @@
+using BeginFlowDocumentAP;
 using CYNOTEC.TPS.Common.Model.API;
 using EndFlowDocumentAPEXT;
 using EndFlowDocumentAPEXT.Models;
@@ -8,6 +9,16 @@ namespace ReportTests
 {
   public class FlowTests
   {
+    [Fact]
+    public void BeginFlow_LayoutChoiceTurnsThePageToItsOrientation()
+    {
+      var page = new BeginFlowViewModel { PageHeight = 1056, PageWidth = 816 };
+      page.SelectedLayout = "Landscape";
+      Assert.Equal((1056, 816), (page.PageWidth, page.PageHeight));
+      page.SelectedLayout = "Portrait";
+      Assert.Equal((816, 1056), (page.PageWidth, page.PageHeight));
+    }
+
     [Fact]
     public void EndFlow_BandShowsOnEachSideOnlyTheFieldsChosenForIt()
     {

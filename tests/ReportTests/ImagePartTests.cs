@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CYNOTEC.TPS.Common.Model.API;
 using CYNOTEC.TPS.Common.Model.Types;
 using RaltaTor;
@@ -38,6 +43,43 @@ namespace ReportTests
       var (maxRaw, oblique, _) = ConvertESAPIObjects.DoseTo3D(dose);
       Assert.Equal(double.MinValue, maxRaw);
       Assert.Equal(0, oblique.Cast<double>().Max());
+    }
+
+    [Fact]
+    public void OrthogonalView_DesignModelTellsBoundViewsOfEachChange()
+    {
+      var changed = new List<string>();
+      var model = new IxlaTro_DesignTimeModel();
+      ((INotifyPropertyChanged)model).PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+      model.bIsDoseMax = true;
+      Assert.Equal(new[] { "bIsDoseMax" }, changed);
+    }
+
+    [Fact]
+    public void OrthogonalView_RoutesKeepEveryPointAndAnnealingReportsTheLengthOfTheTourItReturns()
+    {
+      double[] xs = { 0, 10, 0, 10, 5, 2 }, ys = { 0, 10, 10, 0, 5, 7 };
+      var (tx, ty) = Utilities.furthestTSP(xs, ys);
+      Assert.Equal(xs.OrderBy(x => x), tx.OrderBy(x => x));
+      Assert.Equal(ys.OrderBy(y => y), ty.OrderBy(y => y));
+      Assert.Equal((0, 5.0), Utilities.furthestIndex(new[] { 3.0 }, new[] { 4.0 }, 0, 0));
+
+      var console = Console.Out;
+      try
+      {
+        foreach (var anneal in new Func<double[], double[], double[], (double[] xs, double[] ys)>[] { Utilities.myanneal, Utilities.myanneal2 })
+        {
+          var log = new StringWriter();
+          Console.SetOut(log);
+          var (ax, ay) = anneal((double[])xs.Clone(), (double[])ys.Clone(), null);
+          var reported = Regex.Matches(log.ToString(), @"final path length (\S+)").Cast<Match>().Last().Groups[1].Value;
+          Assert.Equal(Utilities.path(ax, ay), double.Parse(reported), 6);
+        }
+      }
+      finally
+      {
+        Console.SetOut(console);
+      }
     }
 
     [Fact]

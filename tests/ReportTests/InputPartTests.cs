@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using ImageInsertAP.ViewModels;
 using Xunit;
@@ -33,6 +34,12 @@ namespace ReportTests
       design.SetUnderlineCommand.Execute(null);
       design.SetCenterCommand.Execute(null);
       Assert.Equal((true, false, false, true), (design.bBold, design.bUnderline, design.bLeft, design.bCenter));
+
+      var changed = new List<string>();
+      design.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+      design.InputText = "Edited";
+      design.Margin = 0;
+      Assert.Equal(new[] { "InputText", "Margin" }, changed);
     }
 
     [Fact]
@@ -44,6 +51,20 @@ namespace ReportTests
       Assert.Equal("Plan {PlanId} {PatientName} ", design.InputText);
       design.SetItalicCommand.Execute(null);
       Assert.True(design.bItalic);
+
+      design.SetRightCommand.Execute(null);
+      design.SetDefaults();
+      Assert.Equal((true, false, false), (design.bLeft, design.bCenter, design.bRight));
+    }
+
+    [Fact]
+    public void TextInputExt_CommandsRunTheActionTheyWereBuiltWithWhateverTheParameter()
+    {
+      var design = new TextInputExt.TextInputViewModel { InputText = "Plan" };
+      design.AddVariableCommand.Execute(null);
+      Assert.Equal("Plan {} ", design.InputText);
+      design.SetBoldCommand.Execute("Bold");
+      Assert.True(design.bBold);
     }
   }
 }

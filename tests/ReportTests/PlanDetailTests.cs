@@ -25,6 +25,12 @@ namespace ReportTests
       Assert.False(design.bHorizontal);
       design.bVertical = false;
       Assert.False(design.bVertical || design.bHorizontal);
+
+      var changed = new List<string>();
+      design.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+      design.bPatientOrientation = false;
+      design.bImagingDevice = true;
+      Assert.Equal(new[] { "bPatientOrientation", "bImagingDevice" }, changed);
     }
 
     [Fact]
@@ -43,6 +49,11 @@ namespace ReportTests
       Assert.True(design.bShowId && design.bFractionDoseLimit && design.bShowDailyDoseLimit && design.bTotalDoseLimit && design.bShowLocation);
       Assert.False(design.bPlannedDose);
       Assert.True(design.bTotalDose);
+
+      var changed = new List<string>();
+      design.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+      design.bFractionDoseLimit = design.bTotalDoseLimit = design.bPlannedDose = design.bTotalDose = false;
+      Assert.Equal(new[] { "bTotalDose", "bPlannedDose", "bTotalDoseLimit", "bFractionDoseLimit" }, changed);
     }
 
     private static StructureDesignViewModel.StructureDetails Selection(params string[] checkedNames)

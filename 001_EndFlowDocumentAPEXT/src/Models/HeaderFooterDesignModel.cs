@@ -25,6 +25,15 @@ namespace EndFlowDocumentAPEXT.Models
             }
         }
         /// <summary>
+        /// A copy of the field choices that no view is bound to yet.
+        /// </summary>
+        public HeaderFooterDesignModel Copy()
+        {
+            HeaderFooterDesignModel copy = (HeaderFooterDesignModel)MemberwiseClone();
+            copy.PropertyChanged = null;
+            return copy;
+        }
+        /// <summary>
         /// Set from DocumentProperties when the header or footer is toggled. It is the only
         /// property here that raises PropertyChanged.
         /// </summary>

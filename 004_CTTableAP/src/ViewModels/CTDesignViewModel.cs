@@ -177,10 +177,6 @@ namespace CTTableAP.ViewModels
                 }
             }
 
-            /// <summary>
-            /// Unlike the other row flags, this setter raises no change notification, so a bound
-            /// checkbox does not refresh when the value is set from code.
-            /// </summary>
             public bool bPatientOrientation
             {
                 get
@@ -190,12 +186,10 @@ namespace CTTableAP.ViewModels
                 set
                 {
                     _bPatientOrientation = value;
+                    OnPropertyChanged("bPatientOrientation");
                 }
             }
 
-            /// <summary>
-            /// Also raises no change notification when set from code.
-            /// </summary>
             public bool bImagingDevice
             {
                 get
@@ -205,6 +199,7 @@ namespace CTTableAP.ViewModels
                 set
                 {
                     _bImagingDevice = value;
+                    OnPropertyChanged("bImagingDevice");
                 }
             }
 
@@ -310,9 +305,9 @@ namespace CTTableAP.ViewModels
                 get
                 {
                     //if no terms selected, set default
-                    if (!m_Data.bShowId && !m_Data.bShowName && !m_Data.bShowDescription && !m_Data.bShowSeriesId && !m_Data.bShowImageType
-                        && !m_Data.bShowAcquisitionDateTime && !m_Data.bShowNumberOfSlices && !m_Data.bShowSliceResolution && !m_Data.bShowSliceSize
-                        && !m_Data.bPatientOrientation && !m_Data.bImagingDevice)
+                    if (!CTVM.bShowId && !CTVM.bShowName && !CTVM.bShowDescription && !CTVM.bShowSeriesId && !CTVM.bShowImageType
+                        && !CTVM.bShowAcquisitionDateTime && !CTVM.bShowNumberOfSlices && !CTVM.bShowSliceResolution && !CTVM.bShowSliceSize
+                        && !CTVM.bPatientOrientation && !CTVM.bImagingDevice)
                     {
                         CTVM.SetDefaults();
                     }

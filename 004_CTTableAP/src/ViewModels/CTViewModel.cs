@@ -186,9 +186,8 @@ namespace CTTableAP.ViewModels
             CtSliceSize = "" + img.XSize + "px X " + img.YSize + "px" ;
             CtDescription = img.Comment.Length > 1 ? img.Comment : "-" ;
             CtImageType = img.Series.Modality.ToString();
-            // Date comes from the first single-slice image in the series; if none exists
-            // FirstOrDefault gives null and this line throws.
-            CtAcquisitionDateTime = img.Series.Images.Where(I => I.ZSize == 1).FirstOrDefault().CreationDateTime.ToString() ;
+            // Date comes from the first single-slice image in the series; "-" if none exists.
+            CtAcquisitionDateTime = img.Series.Images.Where(I => I.ZSize == 1).FirstOrDefault()?.CreationDateTime.ToString() ?? "-";
             CTOrientation = GetImageOrientation(img.ImagingOrientation);
             ImagingDeviceId = img.Series.ImagingDeviceId;
             //set heights of rows

@@ -66,12 +66,11 @@ namespace ImageInsertAP.ViewModels
             }
 
             /// <summary>
-            /// Only bCenter is set here, so a previous bLeft or bRight stays true; Data then reads
-            /// Left or Right first, since it checks those flags before falling back to Center.
+            /// Centres the image and clears the other two alignments, like SetCenter.
             /// </summary>
             public void SetDefaults()
             {
-                bCenter = true;
+                SetCenter();
                 ImageHeight = 200;
                 ImageWidth = 200;
                 // Shares the Resources folder found through LogoPath, but names a different file.
@@ -216,10 +215,9 @@ namespace ImageInsertAP.ViewModels
             public DoseValue.DoseUnit EclipseDoseUnit { get; set; }
 
             /// <summary>
-            /// Valid when at least one size is nonzero, so a width of 0 with a height of 200 still
-            /// passes.
+            /// Valid when both sizes are nonzero.
             /// </summary>
-            public bool IsContentValid => ImageInsertVM.ImageHeight != 0 || ImageInsertVM.ImageWidth != 0;
+            public bool IsContentValid => ImageInsertVM.ImageHeight != 0 && ImageInsertVM.ImageWidth != 0;
 
             /// <summary>
             /// Copies each saved value back through the setters, so every restored field raises

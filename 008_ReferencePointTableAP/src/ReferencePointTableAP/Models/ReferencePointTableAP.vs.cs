@@ -178,12 +178,16 @@ namespace ReferencePointTableAP.Models
                 this.LocationY = (pUser.y / 10).ToString("F1");
                 this.LocationZ = (pUser.z / 10).ToString("F1");
                 this.Location = $"({LocationX}, {LocationY}, {LocationZ})";
-                CYNOTEC.TPS.Common.Model.Types.DoseValue doseValue = ps.Dose.GetDoseToPoint(pos);
-                // Dose per fraction is the point dose divided by the number of fractions. For
-                // example, 60 Gy over 30 fractions gives 2 Gy.
-                this.PlannedDosePerFraction = (doseValue / ps.NumberOfFractions).ToString();
-                doseValue = ps.Dose.GetDoseToPoint(pos);
-                this.TotalDose = doseValue.ToString();
+                // A plan without calculated dose leaves the dose cells empty.
+                if (ps.Dose != null)
+                {
+                    CYNOTEC.TPS.Common.Model.Types.DoseValue doseValue = ps.Dose.GetDoseToPoint(pos);
+                    // Dose per fraction is the point dose divided by the number of fractions. For
+                    // example, 60 Gy over 30 fractions gives 2 Gy.
+                    this.PlannedDosePerFraction = (doseValue / ps.NumberOfFractions).ToString();
+                    doseValue = ps.Dose.GetDoseToPoint(pos);
+                    this.TotalDose = doseValue.ToString();
+                }
             }
         }
 

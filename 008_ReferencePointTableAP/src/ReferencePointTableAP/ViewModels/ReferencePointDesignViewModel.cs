@@ -15,9 +15,7 @@ namespace ReferencePointTableAP.ViewModels
         #region Data
 
         /// <summary>
-        /// Checkbox state bound by the design view. Only bShowId, bShowDailyDoseLimit and
-        /// bShowLocation raise PropertyChanged. The other four change without notification, so the
-        /// view takes their values only when it binds.
+        /// Checkbox state bound by the design view; every flag raises PropertyChanged.
         /// </summary>
         public class ReferencePointViewModel : INotifyPropertyChanged
         {
@@ -69,6 +67,7 @@ namespace ReferencePointTableAP.ViewModels
                 set
                 {
                     _bFractionDoseLimit = value;
+                    OnPropertyChanged(nameof(bFractionDoseLimit));
                 }
             }
             public bool bTotalDoseLimit
@@ -77,6 +76,7 @@ namespace ReferencePointTableAP.ViewModels
                 set
                 {
                     _bTotalDoseLimit = value;
+                    OnPropertyChanged(nameof(bTotalDoseLimit));
                 }
             }
             public bool bPlannedDose
@@ -85,6 +85,7 @@ namespace ReferencePointTableAP.ViewModels
                 set
                 {
                     _bPlannedDose = value;
+                    OnPropertyChanged(nameof(bPlannedDose));
                 }
             }
             public bool bTotalDose
@@ -93,6 +94,7 @@ namespace ReferencePointTableAP.ViewModels
                 set
                 {
                     _bTotalDose = value;
+                    OnPropertyChanged(nameof(bTotalDose));
                 }
             }
             public ReferencePointViewModel()
@@ -142,8 +144,9 @@ namespace ReferencePointTableAP.ViewModels
             {
                 get
                 {
-                    // Check if ReferencePointVM.bShowId is false before calling SetDefaults method
-                    if (!ReferencePointVM.bShowId)
+                    // Defaults are set only when no column is selected, so the table never opens empty.
+                    if (!ReferencePointVM.bShowId && !ReferencePointVM.bShowLocation && !ReferencePointVM.bShowDailyDoseLimit && !ReferencePointVM.bFractionDoseLimit
+                        && !ReferencePointVM.bTotalDoseLimit && !ReferencePointVM.bPlannedDose && !ReferencePointVM.bTotalDose)
                     {
                         ReferencePointVM.SetDefaults();
                     }
@@ -193,9 +196,10 @@ namespace ReferencePointTableAP.ViewModels
                 set
                 {
                     var newData = (value as ReferencePointDetails);
-                    // Same rule as in View: saved data with Id hidden is replaced by defaults
-                    // rather than restored.
-                    if (!newData.bShowId)
+                    // Same rule as in View: saved data with no column selected is replaced by
+                    // defaults rather than restored.
+                    if (!newData.bShowId && !newData.bShowLocation && !newData.bShowDailyDoseLimit && !newData.bFractionDoseLimit
+                        && !newData.bTotalDoseLimit && !newData.bPlannedDose && !newData.bTotalDose)
                     {
                         ReferencePointVM.SetDefaults();
                     }

@@ -34,13 +34,14 @@ namespace ReferencePointTableAP.ViewModels
         public ReferencePointViewModel(PlanSetup ps, ReferencePointDesignViewModel.ReferencePointDetails refPointDetails)
         {
             // Only external beam plans are handled here. The cast yields null for any other plan
-            // type.
+            // type, whose table then has no rows.
             this.ExternalPlanSetup = ps as ExternalPlanSetup;
+            var referencePoints = this.ExternalPlanSetup?.ReferencePoints ?? Enumerable.Empty<ReferencePoint>();
 
             // The location, planned dose and total dose columns are shown only if at least one
             // reference point has a location in this plan, since only then are those values
             // computed.
-            bool bLocation = this.ExternalPlanSetup.ReferencePoints.Any(b => b.HasLocation(this.ExternalPlanSetup));
+            bool bLocation = referencePoints.Any(b => b.HasLocation(this.ExternalPlanSetup));
 
 
             // Selected columns get star widths that share the available space, with location
@@ -54,7 +55,7 @@ namespace ReferencePointTableAP.ViewModels
             ColWidth6 = (refPointDetails.bPlannedDose & bLocation) ? new GridLength(1, GridUnitType.Star) : new GridLength(0, GridUnitType.Pixel);
             ColWidth7 = (refPointDetails.bTotalDose & bLocation) ? new GridLength(1, GridUnitType.Star) : new GridLength(0, GridUnitType.Pixel);
             LRefPoints = new ObservableCollection<ReferencePointModel>();
-            foreach (var refPoint in this.ExternalPlanSetup.ReferencePoints)
+            foreach (var refPoint in referencePoints)
             {
                 LRefPoints.Add(new ReferencePointModel(refPoint, ps, ColWidth1, ColWidth2, ColWidth3, ColWidth4, ColWidth5, ColWidth6, ColWidth7));
             }

@@ -142,8 +142,8 @@ namespace TableToFlowAP.ViewModels
       {
         // Scales by text length relative to the mean length, so widths still sum to colWidth times
         // the column count. E.g. lengths 10, 20, 30 with colWidth 200 give 100, 200, 300. If all
-        // body cells are empty the sum is zero and every width is NaN.
-        columnWidths.Add(colWidth * ((double)(length * maxValueLength.Count()) / maxValueLength.Sum()));
+        // body cells are empty every column gets colWidth.
+        columnWidths.Add(maxValueLength.Sum() == 0 ? colWidth : colWidth * ((double)(length * maxValueLength.Count()) / maxValueLength.Sum()));
       }
     }
 

@@ -73,9 +73,7 @@ namespace TextInputAP.ViewModel
             public int Margin
             {
                 get { return _margin; }
-                // Raises no change event, so a bound field does not refresh when code sets it, for
-                // example in SetDefaults.
-                set { _margin = value; }
+                set { _margin = value; OnPropertyChanged("Margin"); }
             }
 
             public bool bBold
@@ -117,9 +115,7 @@ namespace TextInputAP.ViewModel
             public string InputText
             {
                 get { return _inputText; }
-                // Raises no change event, so restoring it in code does not update a bound text
-                // box.
-                set { _inputText = value; }
+                set { _inputText = value; OnPropertyChanged("InputText"); }
             }
 
             public ICommand SetBoldCommand
@@ -270,7 +266,7 @@ namespace TextInputAP.ViewModel
                 FontSize = 16;
                 FontColor = "#000000";
                 Margin = 20;
-                bLeft = true;
+                SetLeft();
             }
         }
 
@@ -300,9 +296,9 @@ namespace TextInputAP.ViewModel
             {
                 get
                 {
-                    // A zero size or margin, no colour or no alignment counts as unset and brings
-                    // back all defaults. A margin the user set to 0 is also reset to 20.
-                    if (!(TextInputVM.bLeft || TextInputVM.bCenter || TextInputVM.bRight) || TextInputVM.FontSize == 0 || String.IsNullOrEmpty(TextInputVM.FontColor) || TextInputVM.Margin == 0)
+                    // A zero size, no colour or no alignment counts as unset and brings back all
+                    // defaults; a margin of 0 is a valid choice.
+                    if (!(TextInputVM.bLeft || TextInputVM.bCenter || TextInputVM.bRight) || TextInputVM.FontSize == 0 || String.IsNullOrEmpty(TextInputVM.FontColor))
                     {
                         TextInputVM.SetDefaults();
                     }

@@ -4,8 +4,8 @@ using System.Windows.Input;
 namespace TextInputAPExt.Handlers
 {
     /// <summary>
-    /// Command that runs either a parameterless action or an object-taking action, chosen by
-    /// whether a parameter is passed.
+    /// Command that runs either a parameterless action or an object-taking action, whichever it
+    /// was built with.
     /// </summary>
     public class CommandHandler : ICommand
     {
@@ -47,12 +47,12 @@ namespace TextInputAPExt.Handlers
         }
 
         /// <summary>
-        /// A null parameter goes to the parameterless action; a handler built with the other
-        /// constructor would then call a null action.
+        /// The object-taking action gets the parameter, null included; the parameterless action
+        /// ignores it.
         /// </summary>
         public void Execute(object parameter)
         {
-            if (parameter == null)
+            if (_actionObject == null)
             {
                 _action();
             }

@@ -77,10 +77,6 @@ namespace TextInputAPExt.ViewModel
                 }
             }
 
-            /// <summary>
-            /// Margin raises no PropertyChanged, so bound controls don't refresh when it is set in
-            /// code.
-            /// </summary>
             int _margin;
             public int Margin
             {
@@ -88,6 +84,7 @@ namespace TextInputAPExt.ViewModel
                 set
                 {
                     _margin = value;
+                    OnPropertyChanged("Margin");
                 }
             }
 
@@ -241,8 +238,7 @@ namespace TextInputAPExt.ViewModel
             {
                 get
                 {
-                    // Uses the object-taking handler, so the button must pass a parameter. A null
-                    // parameter would run the parameterless action, which is not set here.
+                    // Uses the object-taking handler, which gets the button's parameter.
                     return _addVariableCommand ?? (_addVariableCommand = new CommandHandler(param => AddVariableText(param), true));
                 }
                 set { _addVariableCommand = value; }
@@ -310,15 +306,14 @@ namespace TextInputAPExt.ViewModel
             }
 
             /// <summary>
-            /// SetDefaults doesn't clear bCenter or bRight, so calling it after another choice can
-            /// leave two alignment flags set.
+            /// Sets left alignment and clears the other two, like SetLeft.
             /// </summary>
             public void SetDefaults()
             {
                 FontSize = 16;
                 FontColor = "#000000";
                 Margin = 20;
-                bLeft = true;
+                SetLeft();
             }
 
             /// <summary>
@@ -379,10 +374,10 @@ namespace TextInputAPExt.ViewModel
             {
                 get
                 {
-                    // A missing alignment, zero size or margin, or empty colour is taken as never
-                    // configured, and the defaults are applied before the view is shown.
-                    if ((!TextInputVM.bLeft && !TextInputVM.bCenter && !TextInputVM.bRight) || TextInputVM.FontSize == 0 || string.IsNullOrEmpty(TextInputVM.FontColor) ||
-                        TextInputVM.Margin == 0)
+                    // A missing alignment, zero size or empty colour is taken as never configured,
+                    // and the defaults are applied before the view is shown; a margin of 0 is a
+                    // valid choice.
+                    if ((!TextInputVM.bLeft && !TextInputVM.bCenter && !TextInputVM.bRight) || TextInputVM.FontSize == 0 || string.IsNullOrEmpty(TextInputVM.FontColor))
                     {
                         TextInputVM.SetDefaults();
                     }

@@ -108,8 +108,6 @@ namespace EndFlowDocumentAPEXT
                 // section matches one source page.
                 results.PageHeight = flowDocument.PageHeight;
                 results.PageWidth = flowDocument.PageWidth;
-                double height = results.PageHeight;
-                double width = results.PageWidth;
                 results.ColumnWidth = flowDocument.ColumnWidth;
                 _flowDocument = results;
 
@@ -184,9 +182,7 @@ namespace EndFlowDocumentAPEXT
 
             if (documentProperties.bHeader)
             {
-                ViewModels.HeaderFooterDisplayViewModel headerFooterDisplayViewModel = null;
-
-                headerFooterDisplayViewModel = new ViewModels.HeaderFooterDisplayViewModel(info, documentProperties.HeaderLeft, documentProperties.HeaderRight);
+                ViewModels.HeaderFooterDisplayViewModel headerFooterDisplayViewModel = new ViewModels.HeaderFooterDisplayViewModel(info, documentProperties.HeaderLeft, documentProperties.HeaderRight);
 
 
                 headerFooterDisplayViewModel.PageWidth = width - 50;
@@ -220,9 +216,7 @@ namespace EndFlowDocumentAPEXT
 
             if (documentProperties.bFooter)
             {
-                ViewModels.HeaderFooterDisplayViewModel headerFooterDisplayViewModel = null;
-
-                headerFooterDisplayViewModel = new ViewModels.HeaderFooterDisplayViewModel(info, documentProperties.FooterLeft, documentProperties.FooterRight);
+                ViewModels.HeaderFooterDisplayViewModel headerFooterDisplayViewModel = new ViewModels.HeaderFooterDisplayViewModel(info, documentProperties.FooterLeft, documentProperties.FooterRight);
 
 
                 headerFooterDisplayViewModel.PageWidth = width - 50;
@@ -268,32 +262,32 @@ namespace EndFlowDocumentAPEXT
         /// Band height in units: 24 for each selected field plus 2 for a blank top row, e.g. three
         /// fields give 74 and all six give 146.
         /// </summary>
-        private int GetHeaderHeight(Models.HeaderFooterDesignModel headerLeft)
+        private int GetHeaderHeight(Models.HeaderFooterDesignModel sideDesign)
         {
             int headerMember = 24; // size of the attributes (userName, patientId, etc...) will come from this number
             int headerHeight = 0;
 
-            if (headerLeft.bPatientId)
+            if (sideDesign.bPatientId)
             {
                 headerHeight += headerMember;
             }
-            if (headerLeft.bPatientName)
+            if (sideDesign.bPatientName)
             {
                 headerHeight += headerMember;
             }
-            if (headerLeft.bPatientDOB)
+            if (sideDesign.bPatientDOB)
             {
                 headerHeight += headerMember;
             }
-            if (headerLeft.bUserName)
+            if (sideDesign.bUserName)
             {
                 headerHeight += headerMember;
             }
-            if (headerLeft.bPageNumber)
+            if (sideDesign.bPageNumber)
             {
                 headerHeight += headerMember;
             }
-            if (headerLeft.bDateTime)
+            if (sideDesign.bDateTime)
             {
                 headerHeight += headerMember;
             }

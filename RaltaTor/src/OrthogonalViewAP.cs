@@ -115,7 +115,7 @@ namespace RaltaTor
             {
                 // For a plan sum, only the first constituent plan is kept in plan, and it supplies
                 // the orientation checked below.
-                planSum = (PlanSum)ps.Course.PlanSums.Where(x => x.Id == ps.Id).FirstOrDefault();
+                planSum = ps.Course.PlanSums.Where(x => x.Id == ps.Id).FirstOrDefault();
                 plan = planSum.PlanSetups.FirstOrDefault();
                 isPlanSum = true;
             }

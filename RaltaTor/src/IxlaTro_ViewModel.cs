@@ -119,7 +119,6 @@ namespace RaltaTor
         private static ScottPlot.Plot _plotC;
         private static ScottPlot.Plot _plotS;
         private static CYNOTEC.TPS.Common.Model.API.Dose _dose;
-        private static CYNOTEC.TPS.Common.Model.API.Structure _structure;
         private static CYNOTEC.TPS.Common.Model.Types.PatientOrientation patientOrientation;
         /// <summary>
         /// Filled by the constructor and cleared on each construction; it holds only structures
@@ -815,7 +814,6 @@ namespace RaltaTor
             double[] xLimitsDose;
             double[] yLimitsDose;
             double alpha = doseOpacity;
-            int size = fontSize;
             // Horizontal plot axis is the patient's y axis and vertical is z, for both the image
             // and the dose extents.
             xLimits = _yaxis;
@@ -880,7 +878,6 @@ namespace RaltaTor
             double[] xLimitsDose;
             double[] yLimitsDose;
             double alpha = doseOpacity;
-            int size = fontSize;
             // Horizontal plot axis is the patient's x axis and vertical is z.
             xLimits = _xaxis;
             yLimits = _zaxis;

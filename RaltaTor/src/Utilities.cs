@@ -454,7 +454,7 @@ namespace RaltaTor
             {
                 for (int j = 0; j < length1; j++)
                 {
-                    arrayOut[j, i] = (double)array[i, j];
+                    arrayOut[j, i] = array[i, j];
                 }
             }
             return arrayOut;
@@ -473,7 +473,7 @@ namespace RaltaTor
             {
                 for (int j = 0; j < length1; j++)
                 {
-                    arrayOut[length1 - 1 - j, length0 - 1 - i] = (double)array[i, j];
+                    arrayOut[length1 - 1 - j, length0 - 1 - i] = array[i, j];
                 }
             }
             return arrayOut;
@@ -492,7 +492,7 @@ namespace RaltaTor
             {
                 for (int j = 0; j < length1; j++)
                 {
-                    arrayOut[length1 - 1 - j, i] = (double)array[i, j];
+                    arrayOut[length1 - 1 - j, i] = array[i, j];
                 }
             }
             return arrayOut;

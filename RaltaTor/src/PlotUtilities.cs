@@ -194,8 +194,6 @@ namespace RaltaTor
             double[,] transposedDoses = Utilities.Array2DTransposeVFlip(doseSlice);
             // convert the zeros to nulls in the dose slice
             double?[,] doseWithNulls = Utilities.ConvertToDNull(transposedDoses);
-            int height = doseWithNulls.GetLength(0);
-            int width = doseWithNulls.GetLength(1);
 
             // create a 2d array for the opacity values (which is just a downshifted doseslice)
             double?[,] opacityArray = Utilities.Opacity(transposedDoses, minDose);
@@ -337,8 +335,6 @@ namespace RaltaTor
             foreach (StructureModel s in structures)
             {
                 System.Drawing.Color plotcolor = System.Drawing.Color.FromArgb(s.Color.A, s.Color.R, s.Color.G, s.Color.B);
-                List<double> x_values = new List<double>();
-                List<double> y_values = new List<double>();
                 MeshGeometry3D myGeometry = s.points;
                 Point3DCollection positions = myGeometry.Positions;
                 Int32Collection triangles = myGeometry.TriangleIndices;
@@ -417,8 +413,6 @@ namespace RaltaTor
             foreach (StructureModel s in structures)
             {
                 System.Drawing.Color plotcolor = System.Drawing.Color.FromArgb(s.Color.A, s.Color.R, s.Color.G, s.Color.B);
-                List<double> x_values = new List<double>();
-                List<double> y_values = new List<double>();
                 MeshGeometry3D myGeometry = s.points;
                 Point3DCollection positions = myGeometry.Positions;
                 Int32Collection triangles = myGeometry.TriangleIndices;
@@ -573,7 +567,7 @@ namespace RaltaTor
             // text position, and the y value is moved down for each line.
             double totalYRange = limits.YMax - (0.01 * (limits.YMax - limits.YMin));
             double totalXRange = limits.XMin + (0.02 * (limits.XMax - limits.XMin));
-            var text1 = plot.AddText("Isodose Levels", totalXRange, totalYRange, new ScottPlot.Drawing.Font { Name = "calibri", Size = fontsize, Color = System.Drawing.Color.White, Bold = true });
+            plot.AddText("Isodose Levels", totalXRange, totalYRange, new ScottPlot.Drawing.Font { Name = "calibri", Size = fontsize, Color = System.Drawing.Color.White, Bold = true });
             System.Drawing.Color isodoseColor = new System.Drawing.Color();
             
             // make sure the dose is in a format that we want
@@ -629,10 +623,10 @@ namespace RaltaTor
             {
                 cmapColors.Add(
                     System.Drawing.Color.FromArgb(
-                        (int)isodose.Color.A, 
-                        (int)isodose.Color.R, 
-                        (int)isodose.Color.G, 
-                        (int)isodose.Color.B));
+                        isodose.Color.A, 
+                        isodose.Color.R, 
+                        isodose.Color.G, 
+                        isodose.Color.B));
             }
             Console.WriteLine(string.Format("num colors {0}", numColors));
 
@@ -654,20 +648,20 @@ namespace RaltaTor
                         // if the colormap spot is greater than or equal to the current dose level
                         // make the color the corresponding isodose level's color
                         myColors[i] = System.Drawing.Color.FromArgb(
-                        (int)isodose.Color.A, 
-                        (int)isodose.Color.R, 
-                        (int)isodose.Color.G, 
-                        (int)isodose.Color.B);
+                        isodose.Color.A, 
+                        isodose.Color.R, 
+                        isodose.Color.G, 
+                        isodose.Color.B);
                     }
                     else if (i < Convert.ToInt32(prescription.Level.Dose))
                     { 
                         // if the index is below the prescription dose, make every color below line isodose
                         // that is same color as the prescription isodose
                         myColors[i] = System.Drawing.Color.FromArgb(
-                        (int)prescription.Color.A, 
-                        (int)prescription.Color.R, 
-                        (int)prescription.Color.G, 
-                        (int)prescription.Color.B);
+                        prescription.Color.A, 
+                        prescription.Color.R, 
+                        prescription.Color.G, 
+                        prescription.Color.B);
                     }
                 }    
             }

@@ -33,10 +33,10 @@ namespace BeginFlowDocumentAP
         /// view.
         /// </summary>
         public int PageHeight { get { return _pageHeight; } set { _pageHeight = value; OnPropertyChanged("PageHeight"); } }
-        private int _pageHeight = new int();
+        private int _pageHeight;
 
         public int PageWidth { get { return _pageWidth; } set { _pageWidth = value; OnPropertyChanged("PageWidth"); } }
-        private int _pageWidth = new int();
+        private int _pageWidth;
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -5,7 +5,6 @@ using CYNOTEC.TPS.VisualScripting.ElementInterface;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using BeginFlowDocumentAP;
 
 namespace BeginFlowDocumentAP
 {
@@ -132,7 +131,7 @@ namespace BeginFlowDocumentAP
                     // assigned.
                     if (m_data != null)
                     {
-                        m_data.FontSize = (int)FlowViewModel.SelectedFontSize;
+                        m_data.FontSize = FlowViewModel.SelectedFontSize;
                         m_data.FontStyle = FlowViewModel.SelectedFontStyle;
                         m_data.Layout = FlowViewModel.SelectedLayout;
                         m_data.PageHeight = FlowViewModel.PageHeight;
@@ -152,8 +151,6 @@ namespace BeginFlowDocumentAP
                     {
                         FlowViewModel.SelectedFontSize = args.FontSize;
                         FlowViewModel.SelectedFontStyle = args.FontStyle;
-                        FlowViewModel.SelectedFontStyle = args.FontStyle;
-                        FlowViewModel.SelectedFontSize = args.FontSize;
                         // SelectedLayout is set before the page size, so its swap runs on the old
                         // dimensions and the restored width and height then overwrite them as
                         // stored.
@@ -194,7 +191,7 @@ namespace BeginFlowDocumentAP
             {
                 get
                 {
-                    return !String.IsNullOrEmpty(FlowViewModel.SelectedFontStyle) && !String.IsNullOrEmpty(FlowViewModel.SelectedLayout) ? true : false;
+                    return !String.IsNullOrEmpty(FlowViewModel.SelectedFontStyle) && !String.IsNullOrEmpty(FlowViewModel.SelectedLayout);
                 }
             }
 

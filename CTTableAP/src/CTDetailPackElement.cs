@@ -24,7 +24,7 @@ namespace CTTableAP
                 // touches them; Execute relies on this having run first.
                 if (m_designTimeDetails == null)
                 {
-                    m_designTimeDetails = new CTDesignViewModel.CTDesignDetails(); ;
+                    m_designTimeDetails = new CTDesignViewModel.CTDesignDetails();
                 }
                 return m_designTimeDetails;
             }
@@ -94,7 +94,7 @@ namespace CTTableAP
             List<BlockUIContainer> blocks = new List<BlockUIContainer>();
             // Reads Data through its getter, which copies the current checkbox state into
             // CTDetails, so the table reflects the latest design settings.
-            CTDesignViewModel.CTDetails data = ((CTDesignViewModel.CTDesignDetails)m_designTimeDetails).Data as CTDesignViewModel.CTDetails;
+            CTDesignViewModel.CTDetails data = m_designTimeDetails.Data as CTDesignViewModel.CTDetails;
 
             // An empty or missing orientation falls back to the vertical table; any value other
             // than "Vertical" gives the horizontal one.

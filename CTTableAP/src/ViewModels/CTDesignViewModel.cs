@@ -356,10 +356,10 @@ namespace CTTableAP.ViewModels
                 set
                 {
                     // Throws NullReferenceException if value is null or not a CTDetails.
-                    CTDetails m_new_data = value as CTDetails;
-                    if (!m_new_data.bShowId && !m_new_data.bShowName && !m_new_data.bShowDescription && !m_new_data.bShowSeriesId && !m_new_data.bShowImageType
-                    && !m_new_data.bShowAcquisitionDateTime && !m_new_data.bShowNumberOfSlices && !m_new_data.bShowSliceResolution && !m_new_data.bShowSliceSize
-                    && !m_new_data.bPatientOrientation && !m_new_data.bImagingDevice)
+                    CTDetails newData = value as CTDetails;
+                    if (!newData.bShowId && !newData.bShowName && !newData.bShowDescription && !newData.bShowSeriesId && !newData.bShowImageType
+                    && !newData.bShowAcquisitionDateTime && !newData.bShowNumberOfSlices && !newData.bShowSliceResolution && !newData.bShowSliceSize
+                    && !newData.bPatientOrientation && !newData.bImagingDevice)
                     {
                         // Stored settings with nothing selected load the defaults, which also
                         // replaces the stored orientation with horizontal.
@@ -367,21 +367,21 @@ namespace CTTableAP.ViewModels
                     }
                     else
                     {
-                        CTVM.bShowId = m_new_data.bShowId;
-                        CTVM.bShowName = m_new_data.bShowName;
-                        CTVM.bShowDescription = m_new_data.bShowDescription;
-                        CTVM.bShowSeriesId = m_new_data.bShowSeriesId;
-                        CTVM.bShowImageType = m_new_data.bShowImageType;
-                        CTVM.bShowAcquisitionDateTime = m_new_data.bShowAcquisitionDateTime;
-                        CTVM.bShowNumberOfSlices = m_new_data.bShowNumberOfSlices;
-                        CTVM.bShowSliceResolution = m_new_data.bShowSliceResolution;
-                        CTVM.bShowSliceSize = m_new_data.bShowSliceSize;
-                        CTVM.bPatientOrientation = m_new_data.bPatientOrientation;
-                        CTVM.bImagingDevice = m_new_data.bImagingDevice;
+                        CTVM.bShowId = newData.bShowId;
+                        CTVM.bShowName = newData.bShowName;
+                        CTVM.bShowDescription = newData.bShowDescription;
+                        CTVM.bShowSeriesId = newData.bShowSeriesId;
+                        CTVM.bShowImageType = newData.bShowImageType;
+                        CTVM.bShowAcquisitionDateTime = newData.bShowAcquisitionDateTime;
+                        CTVM.bShowNumberOfSlices = newData.bShowNumberOfSlices;
+                        CTVM.bShowSliceResolution = newData.bShowSliceResolution;
+                        CTVM.bShowSliceSize = newData.bShowSliceSize;
+                        CTVM.bPatientOrientation = newData.bPatientOrientation;
+                        CTVM.bImagingDevice = newData.bImagingDevice;
                         // Vertical is applied before horizontal; an orientation matching neither
                         // leaves both false, which later reads as "Vertical".
-                        CTVM.bVertical = m_new_data.Orientation == "Vertical";
-                        CTVM.bHorizontal = m_new_data.Orientation == "Horizontal";
+                        CTVM.bVertical = newData.Orientation == "Vertical";
+                        CTVM.bHorizontal = newData.Orientation == "Horizontal";
                     }
                 }
             }

@@ -98,7 +98,7 @@ namespace FieldDRRAP.ViewModels
                     double CTnumber = vox[i];
                     // Scales linearly so the minimum maps to 0 and the maximum to 255. For
                     // example, with min 100 and max 1100, a value of 600 becomes 128.
-                    Byte newColor = Convert.ToByte(255 * (((double)CTnumber - min) / (max - min)));
+                    Byte newColor = Convert.ToByte(255 * ((CTnumber - min) / (max - min)));
                     pixelData[(i * 3)] = newColor;
                     pixelData[(i * 3) + 1] = newColor;
                     pixelData[(i * 3) + 2] = newColor;

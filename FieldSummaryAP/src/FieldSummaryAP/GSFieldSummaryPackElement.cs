@@ -65,7 +65,7 @@ namespace FieldSummaryAP
             List<BlockUIContainer> blocks = new List<BlockUIContainer>();
             // The column choices come from the design-time details, so DesignTimeDetails must
             // already have created them before Execute runs.
-            var fieldDetails = (FieldSummaryDesignViewModel.FieldSummaryDetails)(m_designTimeDetails as FieldSummaryDesignViewModel.FieldSummaryDesignTimeDetails).Data;
+            var fieldDetails = (FieldSummaryDesignViewModel.FieldSummaryDetails)m_designTimeDetails.Data;
 
             if (ps == null)
             {

@@ -79,7 +79,7 @@ namespace ImageInsertAP
 
             // The cast assumes m_designTimeDetails is an ImageInsertDesignDetails; reading Data
             // rebuilds the details from the live view model on every call.
-            ImageInsertDetails data = (ImageInsertDetails)(m_designTimeDetails as ImageInsertDesignDetails).Data;
+            ImageInsertDetails data = (ImageInsertDetails)m_designTimeDetails.Data;
 
             // Add the image to the report if the file exists
             if(File.Exists(data.ImageSource)) bindingList.Add(new BlockUIContainer(new ImageView() { DataContext = new ViewModels.ImageViewModel(data) }));

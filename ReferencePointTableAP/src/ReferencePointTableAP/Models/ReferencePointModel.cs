@@ -157,7 +157,7 @@ namespace ReferencePointTableAP.Models
             this.FractionDoseLimit = referencePoint.SessionDoseLimit.ToString();
             this.DailyDoseLimit = referencePoint.DailyDoseLimit.ToString();
             this.TotalDoseLimit = referencePoint.TotalDoseLimit.ToString();
-            this.Id = referencePoint.Id.ToString();
+            this.Id = referencePoint.Id;
             this.LocationX = "-";
             this.LocationY = "-";
             this.LocationZ = "-";
@@ -185,7 +185,6 @@ namespace ReferencePointTableAP.Models
                     // Dose per fraction is the point dose divided by the number of fractions. For
                     // example, 60 Gy over 30 fractions gives 2 Gy.
                     this.PlannedDosePerFraction = (doseValue / ps.NumberOfFractions).ToString();
-                    doseValue = ps.Dose.GetDoseToPoint(pos);
                     this.TotalDose = doseValue.ToString();
                 }
             }

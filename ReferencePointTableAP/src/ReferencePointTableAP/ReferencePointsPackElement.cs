@@ -65,7 +65,7 @@ namespace ReferencePointTableAP
 
             // Reading Data copies the current checkbox state from the design view model, so the
             // table uses the columns chosen at design time.
-            ReferencePointDesignViewModel.ReferencePointDetails data = ((m_designTimeDetails as ReferencePointDesignViewModel.ReferencePointDesignDetails).Data) as ReferencePointDesignViewModel.ReferencePointDetails;
+            ReferencePointDesignViewModel.ReferencePointDetails data = m_designTimeDetails.Data as ReferencePointDesignViewModel.ReferencePointDetails;
             if (ps == null)
             {
                 returnValue.Add(new BlockUIContainer(new MessageView()

@@ -37,9 +37,9 @@ namespace StructureDetailAP
         public IEnumerable<BlockUIContainer> Execute(PlanningItem plan, IEnumerable<Structure> structures)
         {
 
-            List<BlockUIContainer> _uiElements = new List<BlockUIContainer>();
+            List<BlockUIContainer> uiElements = new List<BlockUIContainer>();
 
-            _uiElements.Add(new BlockUIContainer(new Views.MessageView()  
+            uiElements.Add(new BlockUIContainer(new Views.MessageView()  
             {
                 DataContext = new ViewModels.MessageViewModel("Structure Details", 16),
                 Margin = new Thickness(0,20,0,0)
@@ -48,41 +48,41 @@ namespace StructureDetailAP
 
             // Read before the null checks; the cast assumes DesignTimeDetails has already produced
             // a StructureDesignDetails.
-            StructureDesignViewModel.StructureDetails data = (StructureDesignViewModel.StructureDetails)(m_designTimeDetails as StructureDesignViewModel.StructureDesignDetails).Data;
+            StructureDesignViewModel.StructureDetails data = (StructureDesignViewModel.StructureDetails)m_designTimeDetails.Data;
 
             // Null plan or empty structures still return the header plus a message block rather
             // than an empty list.
             if (plan == null)
             {
-                _uiElements.Add(new BlockUIContainer(new Views.MessageView()
+                uiElements.Add(new BlockUIContainer(new Views.MessageView()
                 {
                     DataContext = new ViewModels.MessageViewModel("Plan is null", 12),
                 }));
 
-                return _uiElements;
+                return uiElements;
             }
 
             // structures itself must be non-null; Any throws on null.
             if (structures.Any() == false)
             {
-                _uiElements.Add(new BlockUIContainer(new Views.MessageView()
+                uiElements.Add(new BlockUIContainer(new Views.MessageView()
                 {
                     DataContext = new ViewModels.MessageViewModel("Structure collection is empty", 12),
                 }));
 
-                return _uiElements;
+                return uiElements;
             }
 
             // One header table built from the selections only, then one detail row per structure
             // in input order.
-            _uiElements.Add(new BlockUIContainer(new StructureTableView() { DataContext = new StructureTableViewModel(data) }));
+            uiElements.Add(new BlockUIContainer(new StructureTableView() { DataContext = new StructureTableViewModel(data) }));
 
             foreach (Structure structure in structures)
             {
-                _uiElements.Add(new BlockUIContainer(new StructureDetailView() { DataContext = new StructureTableViewModel(data, structure, plan) }));
+                uiElements.Add(new BlockUIContainer(new StructureDetailView() { DataContext = new StructureTableViewModel(data, structure, plan) }));
             }
 
-            return _uiElements;
+            return uiElements;
             
         }
 

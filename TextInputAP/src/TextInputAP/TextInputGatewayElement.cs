@@ -75,7 +75,7 @@ namespace TextInputAP
 
             // Reading Data copies the current TextInputVM values into the details object, so the
             // block shows the editor's latest state.
-            var textViewData = (TextInputDesignViewModel.TextInputDetails)(m_designTimeDetails as TextInputDesignViewModel.TextInputDesignTimeDetails).Data;
+            var textViewData = (TextInputDesignViewModel.TextInputDetails)m_designTimeDetails.Data;
             uiContainerList.Add(new BlockUIContainer(new MessageView { DataContext = new MessageViewModel(textViewData) }));
 
             return uiContainerList;

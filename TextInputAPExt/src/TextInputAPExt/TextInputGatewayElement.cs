@@ -84,13 +84,7 @@ namespace TextInputAPExt
             
             List<BlockUIContainer> output = new List<BlockUIContainer>();
 
-            // Execute needs the design details to be the text-input type; any other type makes
-            // design null and the next line fails.
-            var design = m_designTimeDetails as TextInputDesignViewModel.TextInputDesignTimeDetails;
-
-            var contents = design.Data;
-
-            var messageContents = contents as TextInputDesignViewModel.TextInputDetails;
+            var messageContents = m_designTimeDetails.Data as TextInputDesignViewModel.TextInputDetails;
 
             // Always returns exactly one block, holding a single message view.
             output.Add(new BlockUIContainer(new MessageView() { DataContext = new MessageViewModel(context, messageContents) }));

@@ -72,8 +72,8 @@ namespace CYNOTEC.TPS.VisualScripting.ElementLibrary
                     var psStructure = plan.StructureSet.Structures.SingleOrDefault(ps => ps.Id == structure.Id);
                     if (psStructure != null)
                     {
-                        foreach (var keyValuePair in ExecuteCalculateDvh(plan, psStructure))
-                            yield return keyValuePair;
+                        foreach (var dvh in ExecuteCalculateDvh(plan, psStructure))
+                            yield return dvh;
                     }
                 }
             }

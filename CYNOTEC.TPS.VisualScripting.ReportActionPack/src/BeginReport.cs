@@ -75,18 +75,18 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
       if(sm_previousFolder == null)
         sm_previousFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
-      var folderBrowserDialog1 = new FolderBrowserDialog
+      var folderBrowserDialog = new FolderBrowserDialog
       {
         SelectedPath = sm_previousFolder,
         Description = "Select the destination folder for your report."
       };
 
       // The dialog result is ignored, so cancelling still returns the preselected folder.
-      folderBrowserDialog1.ShowDialog();
+      folderBrowserDialog.ShowDialog();
 
-      sm_previousFolder = folderBrowserDialog1.SelectedPath;
-      string result = folderBrowserDialog1.SelectedPath;
-      folderBrowserDialog1.Dispose();
+      sm_previousFolder = folderBrowserDialog.SelectedPath;
+      string result = folderBrowserDialog.SelectedPath;
+      folderBrowserDialog.Dispose();
 
       return result;
     }

@@ -216,14 +216,14 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
           return null;
         }
 
-        using (var m1 = new MemoryStream())
+        using (var pngStream = new MemoryStream())
         {
           try
           {
             // The image is disposed in finally so the file lock taken by Image.FromFile is
             // released even when encoding throws.
-            image.Save(m1, System.Drawing.Imaging.ImageFormat.Png);
-            m_data.ImageInBytes = m1.ToArray();
+            image.Save(pngStream, System.Drawing.Imaging.ImageFormat.Png);
+            m_data.ImageInBytes = pngStream.ToArray();
           }
           finally
           {

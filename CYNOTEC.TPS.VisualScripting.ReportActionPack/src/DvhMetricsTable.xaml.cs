@@ -8,7 +8,7 @@ using CYNOTEC.TPS.VisualScripting.ReportActionPack.DvhMetrics;
 namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
 {
   /// <summary>
-  ///     Interaction logic for CalculateDvhMetricsTable.xaml
+  ///     Interaction logic for DvhMetricsTable.xaml
   /// </summary>
 
   public partial class DvhMetricsTable

@@ -51,8 +51,8 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack.DvhMetrics
     /// <summary>
     /// Length caps are checked before any regex runs, so over-long input is rejected cheaply.
     /// </summary>
-    private const int MaxMetricStringLenght = 18;
-    private const int MaxLimitStringLenght = 8;
+    private const int MaxMetricStringLength = 18;
+    private const int MaxLimitStringLength = 8;
 
 
     /// <summary>
@@ -78,7 +78,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack.DvhMetrics
     /// </summary>
     internal Metric? GetDvhLimit(string limit)
     {
-      if (String.IsNullOrWhiteSpace(limit) || limit.Length > MaxLimitStringLenght) return null;
+      if (String.IsNullOrWhiteSpace(limit) || limit.Length > MaxLimitStringLength) return null;
 
       var regex = new Regex(LimitRegEx);
       var match = regex.Match(limit);
@@ -209,7 +209,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack.DvhMetrics
 
     internal DvhObjectiveWithMetric? GetDvhMetric(string metric)
     {
-      if (String.IsNullOrWhiteSpace(metric) || metric.Length > MaxMetricStringLenght) return null;
+      if (String.IsNullOrWhiteSpace(metric) || metric.Length > MaxMetricStringLength) return null;
 
       // The volume pattern is tried first; the leading V or D keeps the two patterns from both
       // matching.

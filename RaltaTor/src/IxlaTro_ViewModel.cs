@@ -221,13 +221,13 @@ namespace RaltaTor
             _structures.Clear();
             foreach(var item in structures)
             {
-                StructureModel  newMr= new StructureModel();
-                newMr.ID = item.Id;
-                newMr.Color = item.Color;
+                StructureModel structureModel = new StructureModel();
+                structureModel.ID = item.Id;
+                structureModel.Color = item.Color;
                 if (item.MeshGeometry != null)
                 {
-                    newMr.points = item.MeshGeometry;
-                    _structures.Add(newMr);
+                    structureModel.points = item.MeshGeometry;
+                    _structures.Add(structureModel);
                 }
                 
             }

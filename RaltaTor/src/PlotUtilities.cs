@@ -602,7 +602,7 @@ namespace RaltaTor
                 {
                     isodoseLevelText = string.Format("{0}", isodose.Level);
                 }
-                var text2 = plot.AddText(isodoseLevelText, totalXRange, totalYRange, new ScottPlot.Drawing.Font { Name = "calibri", Size = fontsize, Color = isodoseColor, Bold = true });
+                plot.AddText(isodoseLevelText, totalXRange, totalYRange, new ScottPlot.Drawing.Font { Name = "calibri", Size = fontsize, Color = isodoseColor, Bold = true });
             }
 
             // makes sure dose is set back to relative if user chose to use relative initially for the sum

@@ -408,12 +408,12 @@ namespace TextInputAPExt.ViewModel
                 }
                 set
                 {
-                    // A value that isn't a TextInputDetails makes temp null, and the next line
+                    // A value that isn't a TextInputDetails makes data null, and the next line
                     // throws.
-                    var temp = value as TextInputDetails;
+                    var data = value as TextInputDetails;
                     // Empty text and no alignment is taken as a new element, so defaults go into
                     // both copies.
-                    if (string.IsNullOrEmpty(temp.InputText) && string.IsNullOrEmpty(temp.Alignment))
+                    if (string.IsNullOrEmpty(data.InputText) && string.IsNullOrEmpty(data.Alignment))
                     {
                         TextInputVM.SetDefaults();
                         TextInputVMKeep.SetDefaults();
@@ -422,31 +422,31 @@ namespace TextInputAPExt.ViewModel
 
                     else
                     {
-                        this.TextInputVM.InputText = temp.InputText;
-                        this.TextInputVM.Margin = temp.Margin;
-                        this.TextInputVM.FontColor = temp.FontColor;
-                        this.TextInputVM.FontSize = temp.FontSize;
-                        this.TextInputVM.bBold = temp.bBold;
-                        this.TextInputVM.bItalic = temp.bItalic;
-                        this.TextInputVM.bUnderline = temp.bUnderline;
+                        this.TextInputVM.InputText = data.InputText;
+                        this.TextInputVM.Margin = data.Margin;
+                        this.TextInputVM.FontColor = data.FontColor;
+                        this.TextInputVM.FontSize = data.FontSize;
+                        this.TextInputVM.bBold = data.bBold;
+                        this.TextInputVM.bItalic = data.bItalic;
+                        this.TextInputVM.bUnderline = data.bUnderline;
 
-                        this.TextInputVMKeep.InputText = temp.InputText;
-                        this.TextInputVMKeep.Margin = temp.Margin;
-                        this.TextInputVMKeep.FontColor = temp.FontColor;
-                        this.TextInputVMKeep.FontSize = temp.FontSize;
-                        this.TextInputVMKeep.bBold = temp.bBold;
-                        this.TextInputVMKeep.bItalic = temp.bItalic;
-                        this.TextInputVMKeep.bUnderline = temp.bUnderline;
+                        this.TextInputVMKeep.InputText = data.InputText;
+                        this.TextInputVMKeep.Margin = data.Margin;
+                        this.TextInputVMKeep.FontColor = data.FontColor;
+                        this.TextInputVMKeep.FontSize = data.FontSize;
+                        this.TextInputVMKeep.bBold = data.bBold;
+                        this.TextInputVMKeep.bItalic = data.bItalic;
+                        this.TextInputVMKeep.bUnderline = data.bUnderline;
 
                         // Only sets the saved flag; flags already true in the view model are not
                         // cleared here.
-                        if (temp.Alignment.Equals("Right"))
+                        if (data.Alignment.Equals("Right"))
                         {
                             this.TextInputVM.bRight = true;
                             this.TextInputVMKeep.bRight = true;
                         }
 
-                        else if (temp.Alignment.Equals("Center"))
+                        else if (data.Alignment.Equals("Center"))
                         {
                             this.TextInputVM.bCenter = true;
                             this.TextInputVMKeep.bCenter = true;

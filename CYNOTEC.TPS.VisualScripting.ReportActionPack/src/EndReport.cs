@@ -123,7 +123,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         private string ReportPdfFullFilepath { get; set; }
 
         private void ExecuteEndActionThread(ReportEndAction action, object data, string reportPath,
-            string scriptName, string username, string patientId)
+            string scriptName, string username, string patientString)
         {
             // This count is static, so it is shared by every EndReport instance. It is lowered in
             // the finally block whether conversion succeeds or throws.
@@ -153,7 +153,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
                     // closes the end-action window.
                     Dispatcher.Run();
 
-                    ConvertHtmlToPdfAndAddEmbeddedDocuments(reportPath, ReportHtmlFilename, ReportPdfFullFilepath, scriptName, username, patientId);
+                    ConvertHtmlToPdfAndAddEmbeddedDocuments(reportPath, ReportHtmlFilename, ReportPdfFullFilepath, scriptName, username, patientString);
                 }
                 catch (Exception ex)
                 {
@@ -213,7 +213,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         }
 
         private string ConvertHtmlToPdfAndAddEmbeddedDocuments(string reportPath, string reportHtmlFilename, string reportPdfFullFilepath, 
-            string scriptName, string username, string patientId)
+            string scriptName, string username, string patientString)
         {
             HtmlToPdfConverter htmlToPdfConverter = new HtmlToPdfConverter();
             htmlToPdfConverter.LicenseKey = WinnovativeLicenseKey;
@@ -225,7 +225,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             if (m_letterSize) { htmlToPdfConverter.PdfDocumentOptions.PdfPageSize = PdfPageSize.Letter; }
             
             AddHeader(reportPath, htmlToPdfConverter);
-            AddFooter(reportPath, htmlToPdfConverter, scriptName, username, patientId);
+            AddFooter(reportPath, htmlToPdfConverter, scriptName, username, patientString);
 
             // Embedded PDFs are registered before conversion, so they are appended after the
             // report pages in the order they appeared in the sections.
@@ -292,7 +292,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             }
         }
 
-        private static void AddFooter(string reportPathDir, HtmlToPdfConverter converter, string scriptName, string username, string patientId)
+        private static void AddFooter(string reportPathDir, HtmlToPdfConverter converter, string scriptName, string username, string patientString)
         {
             converter.PdfDocumentOptions.ShowFooter = true;
             converter.PdfFooterOptions.FooterHeight = FooterHeight;
@@ -314,7 +314,7 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
             // and {3} patient. Any literal braces in it must therefore be doubled. The CSS is
             // substituted after formatting, so braces in the stylesheet never reach string.Format.
             HtmlToPdfVariableElement footerHtml = new HtmlToPdfVariableElement(
-                string.Format(footerFileContent, scriptName, username, dateUtcString, patientId).Replace("__StyleContent__", reportStylesFileContent),
+                string.Format(footerFileContent, scriptName, username, dateUtcString, patientString).Replace("__StyleContent__", reportStylesFileContent),
             footerFilePath);
 
             converter.PdfFooterOptions.AddElement(footerHtml);
@@ -324,9 +324,9 @@ namespace CYNOTEC.TPS.VisualScripting.ReportActionPack
         {
             if (m_embedDocument)
             {
-                foreach (var plotFilePath in m_embedDocumentFilePaths)
+                foreach (var embeddedDocumentFilePath in m_embedDocumentFilePaths)
                 {
-                    converter.PdfDocumentOptions.AddEndDocument(plotFilePath, false, false, false);
+                    converter.PdfDocumentOptions.AddEndDocument(embeddedDocumentFilePath, false, false, false);
                 }
             }
         }

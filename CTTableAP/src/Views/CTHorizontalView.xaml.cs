@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace CTTableAP.Views
 {
     /// <summary>
-    /// Interaction logic for cthorizontalview.xaml
+    /// Interaction logic for CTHorizontalView.xaml
     /// </summary>
     public partial class CTHorizontalView : UserControl
     {

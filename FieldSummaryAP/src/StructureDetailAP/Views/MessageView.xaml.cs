@@ -4,7 +4,7 @@ namespace StructureDetailAP.Views
     using System.Windows.Controls;
 
     /// <summary>
-    /// Interaction logic for ErrorView.xaml
+    /// Interaction logic for MessageView.xaml
     /// </summary>
     public partial class MessageView : UserControl
     {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace StructureDetailAP.Views
 {
   /// <summary>
-  /// Interaction logic for ErrorView.xaml
+  /// Interaction logic for MessageView.xaml
   /// </summary>
   public partial class MessageView : UserControl
   {
